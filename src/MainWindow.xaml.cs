@@ -1,0 +1,13 @@
+namespace Cars {
+    public partial class MainWindow : System.Windows.Window {
+        public MainWindow() {
+            InitializeComponent();
+            // ToList runs the query once here, in the constructor, so the grid holds a snapshot
+            // that later database changes won't refresh.
+            DGridDrivers.ItemsSource = System.Linq.Enumerable.ToList(DriversEntities.GetContext().Amogus);
+        }
+
+        private void BtnEdit_Click(object sender, System.Windows.RoutedEventArgs e) {
+        }
+    }
+}
