@@ -8,6 +8,9 @@ namespace Cars {
         }
 
         private void BtnEdit_Click(object sender, System.Windows.RoutedEventArgs e) {
+            // Ends the row's cell edits so they reach its entity, then writes them to the database.
+            DGridDrivers.CommitEdit(System.Windows.Controls.DataGridEditingUnit.Row, true);
+            DriversEntities.GetContext().SaveChanges();
         }
     }
 }

@@ -1,0 +1,4 @@
+namespace Cars {
+    public partial class App : System.Windows.Application {
+    }
+}
