@@ -83,7 +83,7 @@ namespace Cars
                 if (Vector2.Dot(V, owner.PhysicsBody.LinearVelocity) > 0.0f)
                     VS += owner.PhysicsBody.LinearVelocity;
 
-                int type = (int)(ProjectileType.ENEMY);
+                int type = (int)(Projectile.FLAG_HITPLAYER);
 
                 p.SetupProjectile(owner.GetCentrePosition(), VS, 25.0f, 1.0f, type);
                 p.LifeSpan = 60.0f;

@@ -158,13 +158,13 @@ namespace Cars
 
             Vector2 PhysPos = G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS * GraphicsPos;
 
-            if (f.TYPE == PlacementType.PLACEMENTTYPE_PHYSICS)
+            if (f.TYPE == PlacementInfo.TYPE_PHYSICS)
             {
                 Physics p = new Physics();
                 p.Setup((PhysicsInfo)f, PhysPos);
                 AddToObjectList(idx, p);
             }
-            else if (f.TYPE == PlacementType.PLACEMENTTYPE_ENEMY)
+            else if (f.TYPE == PlacementInfo.TYPE_ENEMY)
             {
                 Enemy e = new Enemy();
                 e.Setup((EnemyInfo)f, PhysPos);

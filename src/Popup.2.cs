@@ -67,7 +67,7 @@ namespace Cars
             if (stage >= numImages)
                 return;
 
-            Rectangle r = new Rectangle(0, 0, G.GameSettings.GAME_WIDTH, G.GameSettings.GAME_HEIGHT);
+            Rectangle r = new Rectangle(0, 0, (int)G.GameSettings.GRAPHICS_SCREEN_WIDTH, (int)G.GameSettings.GRAPHICS_SCREEN_HEIGHT);
 
             bool drawCurrentOver = false;
             float alpha = 1.0f;

@@ -105,7 +105,7 @@ namespace Cars
                 Button next = current.Next;
                 // Buttons of type IncludedImage stay; these are the inline icons made by
                 // AddTextFrom.
-                if(current.Type != Button.IncludedImage)
+                if(current.Type != Button.ButtonType_Image)
                 {
                     RemoveButton(current);
                 }
@@ -146,7 +146,7 @@ namespace Cars
         {
             // Centres the popup by taking the same margin off each side; for example, a 1280-wide
             // screen with xmargin 100 gives X=100, Width=1080.
-            Rectangle = new Rectangle(xmargin,ymargin,G.GameSettings.SCREEN_WIDTH - 2 * xmargin, G.GameSettings.SCREEN_HEIGHT - 2 * ymargin);
+            Rectangle = new Rectangle(xmargin,ymargin,(int)G.GameSettings.GRAPHICS_SCREEN_WIDTH - 2 * xmargin, (int)G.GameSettings.GRAPHICS_SCREEN_HEIGHT - 2 * ymargin);
         }
 
         public void RenderButtons(SpriteBatch spriteBatch, GameTime gameTime)
@@ -191,9 +191,9 @@ namespace Cars
             // about 0.42 and does trigger.
             if (dist > 0.4f)
             {
-                int type = Button.ClickLeftStick;
+                int type = Button.ButtonType_LeftStick;
                 if (bRight)
-                    type = Button.ClickRightStick;
+                    type = Button.ButtonType_RightStick;
 
                 for (Button current = buttonList; current != null; current = current.Next)
                 {

@@ -190,7 +190,7 @@ namespace Cars
             // falls.
             if (backgroundfadeLevel > 0.0f)
             {
-                Rectangle backgroundScreenRect = new Rectangle(0, 0, G.GameSettings.SCREEN_WIDTH, G.GameSettings.SCREEN_HEIGHT);
+                Rectangle backgroundScreenRect = new Rectangle(0, 0, (int)G.GameSettings.GRAPHICS_SCREEN_WIDTH, (int)G.GameSettings.GRAPHICS_SCREEN_HEIGHT);
                 batch.Draw(Images.TitleBackground, backgroundScreenRect, new Color(255, 255, 255, 255));
             }
             if (fadeLevel > 100.0f)
@@ -203,7 +203,7 @@ namespace Cars
             }
                 // draw title screen
 
-            Rectangle screenRect = new Rectangle(0, 0, G.GameSettings.SCREEN_WIDTH, G.GameSettings.SCREEN_HEIGHT);
+            Rectangle screenRect = new Rectangle(0, 0, (int)G.GameSettings.GRAPHICS_SCREEN_WIDTH, (int)G.GameSettings.GRAPHICS_SCREEN_HEIGHT);
             batch.Draw(Images.PressStartScreen, screenRect, new Color(255, 255, 255, pressStartFadeInAlpha));
 
             batch.End();

@@ -218,7 +218,7 @@ namespace Cars
                                 // four spaces below hold its room in the string.
                                 float ofx = rectangle.X + 13 + font.MeasureString(lines[currentLine]).Length();
                                 Button but = new Button(this);
-                                but.Type = Button.IncludedImage;
+                                but.Type = Button.ButtonType_Image;
                                 AddButton(but);
                                 but.Position = new Vector2(ofx, (float)lineOffset);
                                 // The spacer width comes from the font, so the icon art has to fit
