@@ -114,7 +114,7 @@ namespace Cars
             }
 
             byte alphaChannel = (byte)(alpha * 255);
-            Color c2 = new Color(255, 255, 255, alphaChannel);
+            Color c2 = new Color(255, 255, 255, (int)alphaChannel);
             spriteBatch.Draw(images[stage], r, c2);
 
             // The timer counts down after drawing. NextStage may notify the messenger during this

@@ -204,7 +204,7 @@ namespace Cars
                 // draw title screen
 
             Rectangle screenRect = new Rectangle(0, 0, (int)G.GameSettings.GRAPHICS_SCREEN_WIDTH, (int)G.GameSettings.GRAPHICS_SCREEN_HEIGHT);
-            batch.Draw(Images.PressStartScreen, screenRect, new Color(255, 255, 255, pressStartFadeInAlpha));
+            batch.Draw(Images.PressStartScreen, screenRect, new Color(255, 255, 255, (int)pressStartFadeInAlpha));
 
             batch.End();
         }
