@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Views;
-using Cars.ApiService;
 
 namespace Cars.Popups;
 

@@ -1,0 +1,9 @@
+namespace Cars;
+
+public partial class AppShell : Shell
+{
+    public AppShell()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,20 @@
+// Stands in for CommunityToolkit.Maui's ShowPopupAsync extensions: the popup is shown as a modal page
+// and the task completes with the result passed to Close, after the page is popped.
+namespace CommunityToolkit.Maui.Views;
+
+public static class PopupExtensions
+{
+    public static async Task<object?> ShowPopupAsync(this Page page, Popup popup)
+    {
+        var done = new TaskCompletionSource<object?>();
+        popup.Result = done;
+        var host = new ContentPage { Content = popup };
+        await page.Navigation.PushModalAsync(host);
+        var result = await done.Task;
+        await page.Navigation.PopModalAsync();
+        return result;
+    }
+
+    public static async Task<object?> ShowPopupAsync<T>(this Page page, T popup) where T : Popup
+        => await ShowPopupAsync(page, (Popup)popup);
+}
