@@ -12,13 +12,14 @@ public class ApiService
 
     /// <summary>
     /// The base address ends in '/', so relative paths like "cars/search" are appended after "api/"
-    /// instead of replacing it.
+    /// instead of replacing it. The environment variable CARS_API_URL, when set, replaces the written
+    /// address and must end in "/api/" too (for example http://127.0.0.1:5080/api/).
     /// </summary>
     public ApiService()
     {
         _client = new HttpClient
         {
-            BaseAddress = new Uri("https://api.autoparts.example/api/")
+            BaseAddress = new Uri(Environment.GetEnvironmentVariable("CARS_API_URL") ?? "https://api.autoparts.example/api/")
         };
     }
 
@@ -182,7 +183,7 @@ public class ApiService
             AddIfNotNull("status", part.status, content);
             AddIfNotNull("location", part.location, content);
             AddIfNotNull("rack", part.rack, content);
-            AddIfNotNull("shrld", part.shelf, content);
+            AddIfNotNull("shelf", part.shelf, content);
             AddIfNotNull("sale_id", part.sale_id, content);
 
             var response = await _client.PostAsync("upload/uploadparts", content);

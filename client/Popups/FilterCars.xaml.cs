@@ -30,9 +30,9 @@ public partial class FilterCars : Popup
     }
     private void Apply_Clicked(object sender, EventArgs e)
     {
-        // Cancel closes with null, so a tuple of all nulls still means filters were cleared and
-        // applied.
-        Close((Year1, Year2, Fuel, Transmission, Status));
+        // Cancel closes with null, so the popup itself, with all values null, still means filters
+        // were cleared and applied.
+        Close(this);
     }
     private void Cancel_Clicked(object sender, EventArgs e)
     {

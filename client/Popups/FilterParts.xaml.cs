@@ -22,9 +22,9 @@ public partial class FilterParts : Popup
     }
     private void Apply_Clicked(object sender, EventArgs e)
     {
-        // Cancel closes with null, so an all-null tuple still means filters were cleared and
-        // applied.
-        Close((Category, Condition, Status));
+        // Cancel closes with null, so the popup itself, with all values null, still means filters
+        // were cleared and applied.
+        Close(this);
     }
     private void Cancel_Clicked(object sender, EventArgs e)
     {

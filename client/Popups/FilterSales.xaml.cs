@@ -45,7 +45,7 @@ public partial class FilterSales : Popup
     public int? Maxsum => SumMaxEntry.Text is not null && int.TryParse(SumMaxEntry.Text,out int n) ? n : null;
     private void Button_Clicked(object sender, EventArgs e)
     {
-        Close((Status, Payment, Begindate, Enddate, Minsum, Maxsum));
+        Close(this);
     }
     private void Button_Clicked_1(object sender, EventArgs e)
     {
@@ -67,10 +67,10 @@ public partial class FilterSales : Popup
     }
     private void StartDate_DateSelected(object sender, DateChangedEventArgs e)
     {
-        Begindate = DateOnly.FromDateTime(e.NewDate);
+        Begindate = DateOnly.FromDateTime(e.NewDate.Value);
     }
     private void StopDate_DateSelected(object sender, DateChangedEventArgs e)
     {
-        Enddate = DateOnly.FromDateTime(e.NewDate);
+        Enddate = DateOnly.FromDateTime(e.NewDate.Value);
     }
 }

@@ -1,4 +1,6 @@
 // Stands in for CommunityToolkit.Maui.Views.Popup: a view holding content that closes with a result.
+[assembly: Microsoft.Maui.Controls.XmlnsDefinition("http://schemas.microsoft.com/dotnet/2022/maui/toolkit", "CommunityToolkit.Maui.Views")]
+
 namespace CommunityToolkit.Maui.Views;
 
 public class Popup : ContentView
