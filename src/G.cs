@@ -41,7 +41,7 @@ namespace Cars
         public bool bRunLogo;
 
         GraphicsDeviceManager graphics;
-        Screen currentScreen;
+        protected Screen currentScreen;
 
         public Screen CurrentScreen
         {
