@@ -35,6 +35,9 @@ public partial class FilterSales : Popup
             Enddate = maxDate;
         }
         else StopDate.Date = DateTime.Today;
+        // Setting the pickers above fires their DateSelected handlers; only the dates passed in count.
+        Begindate = minDate;
+        Enddate = maxDate;
     }
     public string? Status => StatusPicker.SelectedIndex == -1? null : StatusPicker.Items[StatusPicker.SelectedIndex];
     public string? Payment => PaymentPicker.SelectedIndex == -1? null : PaymentPicker.Items[PaymentPicker.SelectedIndex];
