@@ -65,11 +65,6 @@ namespace Microsoft.Xna.Framework.Storage
             return File.Create(Path.Combine(folder, file));
         }
 
-        public void DeleteFile(string file)
-        {
-            File.Delete(Path.Combine(folder, file));
-        }
-
         public void Dispose()
         {
         }
