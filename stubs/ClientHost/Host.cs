@@ -52,8 +52,8 @@ public sealed class Host
 
     Task<bool> OnAlert(Page page, AlertArguments args)
     {
-        var answer = args.Cancel == null || Answer;
-        Alerts.Add($"{args.Title} | {args.Message} -> {(args.Cancel == null ? args.Accept : answer ? args.Accept : args.Cancel)}");
+        var answer = args.Accept != null && Answer;
+        Alerts.Add($"{args.Title} | {args.Message} -> {(answer ? args.Accept : args.Cancel)}");
         return Task.FromResult(answer);
     }
 
@@ -129,6 +129,7 @@ public sealed class Host
         var template = list.ItemTemplate is DataTemplateSelector s ? s.SelectTemplate(item, list) : list.ItemTemplate;
         var view = (View)template.CreateContent();
         view.BindingContext = item;
+        view.Parent = list;
         return view;
     }
 
@@ -163,7 +164,8 @@ public sealed class Host
                     sb.Append($"{list.StyleId}[{i++}]: {string.Join(" | ", Texts(Item(list, item)))}\n");
                 if (i == 0) sb.Append($"{list.StyleId}: (empty)\n");
             }
-            else if (e.StyleId != null && Text(e) is string text) sb.Append($"{e.StyleId}: {text}\n");
+            else if (e.StyleId != null && Text(e) is string text)
+                sb.Append($"{e.StyleId}: {text}{(e is Picker p ? "  [" + string.Join(", ", p.Items) + "]" : "")}\n");
             if (e is Button or ImageButton)
                 buttons.Add(e.StyleId ?? e.Parent?.Parent?.StyleId ?? (e as Button)?.Text ?? "?");
         }
