@@ -61,6 +61,18 @@ namespace Cars
             Window.Title = "Cars";
         }
 
+        /// <summary>
+        /// MonoGame's desktop platform cannot start another game (the crash screen) once the first
+        /// has shut SDL down, so only the graphics device is released; the program ends after.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                GraphicsDevice.Dispose();
+            }
+        }
+
         protected override void LoadContent()
         {
             Device = GraphicsDevice;
