@@ -42,11 +42,12 @@ public sealed class GameFixture : IDisposable
 {
     readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
     readonly List<Keys> keys;
+    readonly string dataFolder = Directory.CreateTempSubdirectory("gametests").FullName;
     public TestGame Game;
 
     public GameFixture()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("gametests").FullName);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataFolder);
         new Thread(() => { foreach (Action a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true }.Start();
         Do(() =>
         {
@@ -106,5 +107,6 @@ public sealed class GameFixture : IDisposable
     public void Dispose()
     {
         work.CompleteAdding();
+        Directory.Delete(dataFolder, true);
     }
 }
