@@ -22,9 +22,9 @@ public sealed class UiLoop : SynchronizationContext
     public override void OperationCompleted() => Interlocked.Decrement(ref _ops);
     public override SynchronizationContext CreateCopy() => this;
 
-    /// <summary>Runs the action on the loop, then pumps until no async handler is left running,
-    /// or nothing has happened for a second (a handler waiting for a popup to close).</summary>
-    public void Run(Action action)
+    /// <summary>Runs the action on the loop, then pumps until no async handler is left running but
+    /// those waiting for an open popup (or nothing has happened for 5 s).</summary>
+    public void Run(Action action, Func<int> waiting)
     {
         var old = Current;
         SetSynchronizationContext(this);
@@ -36,7 +36,7 @@ public sealed class UiLoop : SynchronizationContext
             {
                 if (_queue.TryTake(out var work, 10)) { Invoke(work.Item1, work.Item2); quiet = DateTime.UtcNow; continue; }
                 var idle = DateTime.UtcNow - quiet;
-                if (_ops == 0 && idle.TotalMilliseconds > 30 || idle.TotalSeconds > 1) break;
+                if (_ops <= waiting() && idle.TotalMilliseconds > 30 || idle.TotalSeconds > 5) break;
             }
         }
         finally { SetSynchronizationContext(old); }

@@ -25,7 +25,7 @@ public sealed class Host
     public static Host Start()
     {
         var host = new Host();
-        UiLoop.Instance.Run(host.Boot);
+        UiLoop.Instance.Run(host.Boot, () => 0);
         return host;
     }
 
@@ -67,7 +67,7 @@ public sealed class Host
     {
         Alerts.Clear();
         UiLoop.Instance.Errors.Clear();
-        UiLoop.Instance.Run(() => Act(line.Split(' ', 3)));
+        UiLoop.Instance.Run(() => Act(line.Split(' ', 3)), () => Shell.Navigation.ModalStack.Count(p => p is ContentPage { Content: Popup }));
         return Show();
     }
 
