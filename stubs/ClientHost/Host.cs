@@ -13,10 +13,9 @@ namespace ClientHost;
 
 public sealed class Host
 {
-    public readonly List<string> Alerts = new();
+    readonly List<string> _alerts = new();
     /// <summary>What every alert is answered with until changed (the `answer` command).</summary>
     public bool Answer = true;
-    public Application App = null!;
     public Shell Shell = null!;
     IMauiContext _context = null!;
 
@@ -38,9 +37,9 @@ public sealed class Host
                 "Microsoft.Maui.Controls.DisplayAlert", (_, _) => OnAlert);
         });
         _context = new MauiContext(mauiApp.Services);
-        App = (Application)mauiApp.Services.GetRequiredService<IApplication>();
-        App.PageAppearing += (_, page) => page.Handler ??= new NullHandler(_context);
-        var window = (Window)((IApplication)App).CreateWindow(new ActivationState(_context));
+        var app = (Application)mauiApp.Services.GetRequiredService<IApplication>();
+        app.PageAppearing += (_, page) => page.Handler ??= new NullHandler(_context);
+        var window = (Window)((IApplication)app).CreateWindow(new ActivationState(_context));
         window.Handler = new NullHandler(_context);
         Shell = (Shell)window.Page!;
         Shell.Handler = new NullHandler(_context);
@@ -53,7 +52,7 @@ public sealed class Host
     Task<bool> OnAlert(Page page, AlertArguments args)
     {
         var answer = args.Accept != null && Answer;
-        Alerts.Add($"{args.Title} | {args.Message} -> {(answer ? args.Accept : args.Cancel)}");
+        _alerts.Add($"{args.Title} | {args.Message} -> {(answer ? args.Accept : args.Cancel)}");
         return Task.FromResult(answer);
     }
 
@@ -65,7 +64,7 @@ public sealed class Host
     /// <summary>Runs one command line and returns what the screen shows after it.</summary>
     public string Do(string line)
     {
-        Alerts.Clear();
+        _alerts.Clear();
         UiLoop.Instance.Errors.Clear();
         UiLoop.Instance.Run(() => Act(line.Split(' ', 3)), () => Shell.Navigation.ModalStack.Count(p => p is ContentPage { Content: Popup }));
         return Show();
@@ -118,7 +117,7 @@ public sealed class Host
     static View? Tap(Element e) => Walk(e).Prepend(e).OfType<View>().FirstOrDefault(v => v is Button or ImageButton);
 
     /// <summary>The view a list makes for one item from its template, bound to the item.</summary>
-    public static View Item(ItemsView list, int index)
+    static View Item(ItemsView list, int index)
     {
         var item = ((IEnumerable)list.ItemsSource).Cast<object>().ElementAt(index);
         return Item(list, item);
@@ -152,7 +151,7 @@ public sealed class Host
         var page = Page;
         var shown = page is ContentPage { Content: Popup popup } ? popup.GetType().FullName + " (popup)" : page.GetType().FullName;
         var sb = new StringBuilder($"== {shown}\n");
-        foreach (var a in Alerts) sb.Append("alert: ").Append(a).Append('\n');
+        foreach (var a in _alerts) sb.Append("alert: ").Append(a).Append('\n');
         foreach (var e in UiLoop.Instance.Errors) sb.Append("error: ").Append(e).Append('\n');
         var buttons = new List<string>();
         foreach (var e in Walk(page))
