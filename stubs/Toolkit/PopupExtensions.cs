@@ -1,5 +1,6 @@
 // Stands in for CommunityToolkit.Maui's ShowPopupAsync extensions: the popup is shown as a modal page
-// and the task completes with the result passed to Close, after the page is popped.
+// and the task completes with the result passed to Close. The page is popped after the caller has
+// taken the result, so the page below appears again with what the caller made of it.
 namespace CommunityToolkit.Maui.Views;
 
 public static class PopupExtensions
@@ -11,7 +12,7 @@ public static class PopupExtensions
         var host = new ContentPage { Content = popup };
         await page.Navigation.PushModalAsync(host);
         var result = await done.Task;
-        await page.Navigation.PopModalAsync();
+        page.Dispatcher.Dispatch(() => page.Navigation.PopModalAsync());
         return result;
     }
 
