@@ -16,6 +16,7 @@ public partial class EditLocationPage : ContentPage
 
     public EditLocationPage()
     {
+        Resources["LocationItemTemplate"] = CreateLocationItemTemplate();
         InitializeComponent();
         BindingContext = this;
     }
