@@ -37,6 +37,8 @@ async Task<string?> SaveImage(HttpRequest req, IFormCollection f)
 // A missing record answers a JSON null, which the client reads as "not found".
 IResult JsonOrNull(object? o) => o == null ? Results.Text("null", "application/json") : Results.Json(o);
 IEnumerable<Part> PartsOf(long saleId) => parts.Values.Where(p => p.sale_id == saleId);
+// A sale's total is always the sum of the prices of the parts it holds.
+Sales Total(Sales s) { s.price = PartsOf(s.id).Sum(p => p.price ?? 0); return s; }
 
 api.MapGet("/images/{name}", (string name) =>
 {
@@ -132,8 +134,7 @@ api.MapPost("/sales/addsale", (AddSaleRequest r) =>
         else if (!sales.TryGetValue(saleId, out s) || s.status != SaleOpen) return Results.BadRequest();
         p.sale_id = s.id;
         p.status = PartInSale;
-        s.price = (s.price ?? 0) + (p.price ?? 0);
-        return Results.Ok(s);
+        return Results.Ok(Total(s));
     }
 });
 api.MapPatch("/sales/editsale", (Sales r) =>
@@ -173,33 +174,31 @@ api.MapPost("/sales/deletepartsale", (long id, long partid) =>
 {
     lock (db)
     {
-        if (!sales.TryGetValue(id, out var s) || !parts.TryGetValue(partid, out var p) || p.sale_id != id) return Results.BadRequest();
+        if (!sales.TryGetValue(id, out var s) || s.status != SaleOpen || !parts.TryGetValue(partid, out var p) || p.sale_id != id) return Results.BadRequest();
         p.sale_id = null;
         p.status = PartFree;
-        s.price = (s.price ?? 0) - (p.price ?? 0);
-        return Results.Ok(s);
+        return Results.Ok(Total(s));
     }
 });
 api.MapPost("/sales/editpartsale", (long id, long partid, int diff) =>
 {
     lock (db)
     {
-        if (!sales.TryGetValue(id, out var s) || !parts.TryGetValue(partid, out var p) || p.sale_id != id) return Results.BadRequest();
+        if (!sales.TryGetValue(id, out var s) || s.status != SaleOpen || !parts.TryGetValue(partid, out var p) || p.sale_id != id) return Results.BadRequest();
         p.price = (p.price ?? 0) + diff;
-        s.price = (s.price ?? 0) + diff;
-        return Results.Ok(s);
+        return Results.Ok(Total(s));
     }
 });
 api.MapGet("/sales/getallsales", (string? status, DateOnly? begindate, DateOnly? enddate, string? payment, int? beginsum, int? endsum) =>
 {
-    lock (db) return sales.Values.Where(s => Is(s.status, status) && Is(s.payment, payment)
+    lock (db) return sales.Values.Select(Total).Where(s => Is(s.status, status) && Is(s.payment, payment)
         && (begindate == null || s.date >= begindate) && (enddate == null || s.date <= enddate)
         && (beginsum == null || s.price >= beginsum) && (endsum == null || s.price <= endsum)).ToList();
 });
 api.MapGet("/sales/onesale", (long id) =>
 {
     lock (db) return JsonOrNull(sales.TryGetValue(id, out var s)
-        ? new SalesWithParts(s, PartsOf(id).Select(p => new PartDto(p.id, p.partname, p.price)).ToList()) : null);
+        ? new SalesWithParts(Total(s), PartsOf(id).Select(p => new PartDto(p.id, p.partname, p.price)).ToList()) : null);
 });
 api.MapGet("/sales/newids", () => { lock (db) return sales.Values.Where(s => s.status == SaleOpen).Select(s => s.id).ToList(); });
 
