@@ -79,9 +79,8 @@ public sealed class Host
                       ?? throw Missing(w[1] + " " + w[2] + " button"));
                 break;
             case "tap":
-                var target = Named(Page, w[1]) ?? Walk(Page).FirstOrDefault(e => e is Button b && b.Text == w[1]) ?? throw Missing(w[1]);
+                var target = Named(Page, w[1]) ?? throw Missing(w[1]);
                 if (target is CheckBox box) box.IsChecked = !box.IsChecked;
-                else if (target is Switch sw) sw.IsToggled = !sw.IsToggled;
                 else Click(Tap(target) ?? throw Missing(w[1] + " button"));
                 break;
             case "type":
@@ -108,13 +107,9 @@ public sealed class Host
 
     static Exception Missing(string what) => new KeyNotFoundException("no " + what);
 
-    static void Click(View button)
-    {
-        if (button is Button b) { b.SendPressed(); b.SendReleased(); b.SendClicked(); }
-        else if (button is ImageButton i) { i.SendPressed(); i.SendReleased(); i.SendClicked(); }
-    }
+    static void Click(Button b) { b.SendPressed(); b.SendReleased(); b.SendClicked(); }
 
-    static View? Tap(Element e) => Walk(e).Prepend(e).OfType<View>().FirstOrDefault(v => v is Button or ImageButton);
+    static Button? Tap(Element e) => Walk(e).Prepend(e).OfType<Button>().FirstOrDefault();
 
     /// <summary>The view a list makes for one item from its template, bound to the item.</summary>
     static View Item(ItemsView list, int index)
@@ -125,8 +120,7 @@ public sealed class Host
 
     static View Item(ItemsView list, object item)
     {
-        var template = list.ItemTemplate is DataTemplateSelector s ? s.SelectTemplate(item, list) : list.ItemTemplate;
-        var view = (View)template.CreateContent();
+        var view = (View)list.ItemTemplate.CreateContent();
         view.BindingContext = item;
         view.Parent = list;
         return view;
@@ -165,8 +159,8 @@ public sealed class Host
             }
             else if (e.StyleId != null && Text(e) is string text)
                 sb.Append($"{e.StyleId}: {text}{(e is Picker p ? "  [" + string.Join(", ", p.Items) + "]" : "")}\n");
-            if (e is Button or ImageButton)
-                buttons.Add(e.StyleId ?? e.Parent?.Parent?.StyleId ?? (e as Button)?.Text ?? "?");
+            if (e is Button b)
+                buttons.Add(e.StyleId ?? e.Parent?.Parent?.StyleId ?? b.Text ?? "?");
         }
         if (buttons.Count > 0) sb.Append("tap: ").Append(string.Join(", ", buttons)).Append('\n');
         return sb.ToString();
@@ -185,12 +179,11 @@ public sealed class Host
 
     static string? Text(Element e) => e switch
     {
-        Label l => l.Text ?? l.FormattedText?.ToString() ?? "",
+        Label l => l.Text ?? "",
         InputView i => i.Text ?? "",
         Picker p => p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "(none)",
         DatePicker d => d.Date?.ToString("yyyy-MM-dd") ?? "",
         CheckBox c => c.IsChecked ? "[x]" : "[ ]",
-        Switch s => s.IsToggled ? "on" : "off",
         _ => null
     };
 }

@@ -9,7 +9,7 @@ while ((line = Console.ReadLine()) != null)
 {
     line = line.Trim();
     if (line == "quit") break;
-    if (line.Length == 0 || line.StartsWith('#')) continue;
+    if (line.Length == 0) continue;
     Console.WriteLine("> " + line);
     try { Console.Write(host.Do(line)); }
     catch (Exception e) { Console.WriteLine("error: " + e.Message); }
