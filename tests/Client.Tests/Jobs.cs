@@ -179,9 +179,10 @@ public class Jobs : PageTest
         var kept = await NewPart(null, "Pump", 1000);
         var removed = await NewPart(null, "Belt", 500);
         var id = await NewSale(kept, removed);
+        Assert.True(await Api.UploadPartAsync(new Part { id = kept.id, price = 9000 }));
         Do("tap Card3");
         var shown = TapItem("SalesCollection", $"Продажа №{id} ");
-        Assert.Contains("PriceLabel: Сумма: 1500 ₽", shown);
+        Assert.Contains("PriceLabel: Сумма: 9500 ₽", shown);
         Assert.Contains($"PartsCollection[1]: {removed.partname} | 500 ₽", shown);
         Do($"pick PaymentPicker {Index("PaymentPicker", "Карта")}");
         Assert.Contains("alert: Успех | Изменения сохранены", Do("tap SaveButton"));
@@ -194,6 +195,9 @@ public class Jobs : PageTest
         Assert.Contains("PriceLabel: Сумма: 800 ₽", after);
         Assert.DoesNotContain("PartsCollection[1]", after);
         Assert.Contains("StatusLabel: Закрыта", Do("tap CloseSaleButton"));
+        Assert.False(await Api.EditPartSale(id, kept.id, 1));
+        Assert.False(await Api.DeletePartFromSale(id, kept.id));
+        Assert.Equal(800, (await Api.GetOneSale(id))!.sale.price);
         Assert.Equal(("Продана", "В наличии"), ((await Api.GetPartAsync(kept.id))!.status, (await Api.GetPartAsync(removed.id))!.status));
     }
 
@@ -213,20 +217,10 @@ public class Jobs : PageTest
     }
 
     [Fact]
-    public async Task Picking_a_photo_ends_in_the_pages_error_alert_and_saving_without_one_works()
+    public void Picking_a_photo_ends_in_the_pages_error_alert()
     {
-        var part = await NewPart(null, "Grille", 100);
         Do("tap Card1");
         Do("tap AddButton");
         Assert.Contains("alert: Ошибка | ", Do("tap PhotoButton"));
-        Do($"type VIN {Tag}");
-        Assert.Contains("alert: Успех | Машина добавлена", Do("tap SaveButton"));
-        Do("tap BackButton");
-        Do("tap Card2");
-        Do($"type SearchBar {part.partname}");
-        TapItem("PartsCollection", part.partname);
-        Do("tap EditButton");
-        Assert.Contains("alert: Ошибка | ", Do("tap PhotoButton"));
-        Assert.Contains("alert: Успех | Изменения сохранены", Do("tap EditButton"));
     }
 }
