@@ -637,7 +637,8 @@ namespace Cars
             {
                  bPaused = true;
                  // Medal -1 makes the retry popup a pause menu, not a result.
-                 retryPop = new RetryPopup(Images.RetryBackground, TimeToString(), 0, -1); return false;
+                 retryPop = new RetryPopup(Images.RetryBackground, TimeToString(), 0, -1);
+                 return false;
             }
             else if (!bCounting || G.BestTimes.HintsCompleted == 0) 
             {

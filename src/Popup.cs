@@ -103,7 +103,7 @@ namespace Cars
             {
                 // Next is saved before removal, because RemoveButton clears current.Next.
                 Button next = current.Next;
-                // Buttons of type IncludedImage stay; these are the inline icons made by
+                // Buttons of type ButtonType_Image stay; these are the inline icons made by
                 // AddTextFrom.
                 if(current.Type != Button.ButtonType_Image)
                 {
