@@ -2,7 +2,7 @@
 // pad connected, builds a connected pad state for it from the keyboard. Being in namespace Cars,
 // it takes precedence over Microsoft.Xna.Framework.Input.GamePad inside the game.
 //   Arrows: left stick and DPad     W/A/S/D: right stick (fires)
-//   Space: A   Escape: B   X: X   Y: Y   Enter: Start   Backspace: Back
+//   Space: A   Escape: B   X: X   Enter: Start   Backspace: Back
 //   Q: left trigger   E: right trigger
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -30,7 +30,6 @@ namespace Cars
             if (keys.IsKeyDown(Keys.Space)) buttons |= Buttons.A;
             if (keys.IsKeyDown(Keys.Escape)) buttons |= Buttons.B;
             if (keys.IsKeyDown(Keys.X)) buttons |= Buttons.X;
-            if (keys.IsKeyDown(Keys.Y)) buttons |= Buttons.Y;
             if (keys.IsKeyDown(Keys.Enter)) buttons |= Buttons.Start;
             if (keys.IsKeyDown(Keys.Back)) buttons |= Buttons.Back;
 
