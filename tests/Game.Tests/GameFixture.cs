@@ -2,7 +2,7 @@
 // screens) on its own thread, and stepped by hand. A test class joins with [Collection("Game")]
 // and a GameFixture constructor argument, and runs all game code inside fx.Do(() => ...):
 //   fx.Step(seconds, frames)  runs G's Update and Draw with that frame time;
-//   fx.Press(Keys.Enter)      holds a key as controller One for one frame (keys: stubs/Pad);
+//   fx.Press(Keys.Enter, n)   holds a key as controller One for n frames, 1 by default (keys: stubs/Pad);
 //   fx.Show(screen)           makes a screen current;  Field/SetField reach a private field.
 // Saves go to a temporary data folder.
 using System;
@@ -72,10 +72,10 @@ public sealed class GameFixture : IDisposable
         for (int i = 0; i < frames; i++) Game.Step(seconds);
     }
 
-    public void Press(Keys key)
+    public void Press(Keys key, int frames = 1)
     {
         keys.Add(key);
-        Step(1 / 60f);
+        Step(1 / 60f, frames);
         keys.Remove(key);
         Step(0.3f);
     }

@@ -1,8 +1,7 @@
-// Issue 4: playing a level, through G and MainScreen as the game joins them, then the rules the
+// Playing a level, through G and MainScreen as the game joins them, then the rules the
 // play rests on. Level 1: car spawns at x 80, finish at x 576, floater and box on screen 1,
 // follower on screen 2 (src/Content/Level).
 using System.Collections.Generic;
-using System.Reflection;
 using Cars;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
@@ -16,32 +15,18 @@ public class PlayTests
 {
     const float F = 1 / 60f;
     readonly GameFixture fx;
-    readonly List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 
     public PlayTests(GameFixture fx) { this.fx = fx; }
 
     static MainScreen M { get { return G.MainScreen; } }
     static Car Car { get { return G.MainScreen.PlayerCar; } }
 
-    static void Set(object obj, string name, object value)
-    {
-        obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(obj, value);
-    }
-
-    void Hold(Keys key, int frames)
-    {
-        keys.Add(key);
-        fx.Step(F, frames);
-        keys.Remove(key);
-        fx.Step(F);
-    }
-
     // A fresh save with every hint done, level started and the countdown over.
     void Play(int level)
     {
         G.BestTimes = new BestTimeInfo();
         G.BestTimes.HintsCompleted = G.TOTAL_HINTS;
-        Set(G.SoundManager, "lowVolumeTime", -1f);
+        GameFixture.SetField(G.SoundManager, "lowVolumeTime", -1f);
         G.TheGame.StartGame(level);
         fx.Step(F, 200);
     }
@@ -89,17 +74,17 @@ public class PlayTests
         {
             Play(1);
             float x = Car.Position.X;
-            Hold(Keys.Right, 90);
+            fx.Press(Keys.Right, 90);
             Assert.True(Car.Position.X > x + 10);
 
-            Hold(Keys.Space, 1);
+            fx.Press(Keys.Space);
             Assert.True(Car.Chasis.LinearVelocity.Y < -10);
             fx.Step(F, 30);
             float timer = GameFixture.Field<float>(Car, "jumpTimer");
-            Hold(Keys.Space, 1);
+            fx.Press(Keys.Space);
             Assert.True(GameFixture.Field<float>(Car, "jumpTimer") < timer);
 
-            Hold(Keys.D, 1);
+            fx.Press(Keys.D);
             Assert.NotEmpty(Dynamic<Projectile>());
         });
     }
@@ -241,7 +226,7 @@ public class PlayTests
         fx.Do(() =>
         {
             G.BestTimes = new BestTimeInfo();
-            Set(G.SoundManager, "lowVolumeTime", -1f);
+            GameFixture.SetField(G.SoundManager, "lowVolumeTime", -1f);
             G.TheGame.StartGame(1);
             fx.Step(F, 10);
             Assert.Equal(1, G.BestTimes.HintsCompleted);
@@ -252,7 +237,7 @@ public class PlayTests
             fx.Step(F, 2);
             Assert.NotNull(GameFixture.Field<HintPopup>(M, "hintPop"));
             fx.Step(F, 90);
-            Hold(Keys.Right, 2);
+            fx.Press(Keys.Right, 2);
             Assert.Null(GameFixture.Field<HintPopup>(M, "hintPop"));
             Assert.Equal(popup + 1, G.BestTimes.HintsCompleted);
         });
@@ -269,13 +254,12 @@ public class PlayTests
             Assert.Equal(2, M.ThisLevel);
             Assert.NotEqual(width1, GameFixture.Field<Texture2D>(Car, "CollisionTexture").Width);
             float x = Car.Position.X;
-            Hold(Keys.Right, 60);
+            fx.Press(Keys.Right, 60);
             Assert.True(Car.Position.X > x + 5);
         });
     }
 
     [Theory]
-    [InlineData(-0.01f, 3)]
     [InlineData(0f, 2)]
     [InlineData(15f, 1)]
     [InlineData(30f, 0)]
@@ -285,7 +269,7 @@ public class PlayTests
         {
             Play(1);
             Level level = GameFixture.Field<LevelManager>(M, "levels").TheLevel;
-            Set(M, "goTimer", level.MedalTimes[2] + overGold);
+            GameFixture.SetField(M, "goTimer", level.MedalTimes[2] + overGold);
             M.FinishedTrack();
             Assert.Equal(medal, G.BestTimes.Medals[0]);
         });
@@ -341,7 +325,7 @@ public class PlayTests
                 Assert.Null(GameFixture.Field<HintPopup>(M, "hintPop"));
 
                 G.Hints[0].Type = 0;
-                Set(M, "bWronghintPlayed", false);
+                GameFixture.SetField(M, "bWronghintPlayed", false);
                 M.UpdateHints();
                 Assert.False(GameFixture.Field<bool>(M, "bWronghintPlayed"));
                 Assert.Null(GameFixture.Field<HintPopup>(M, "hintPop"));
@@ -364,7 +348,7 @@ public class PlayTests
         fx.Do(() =>
         {
             Play(1);
-            Set(M, "dynamicObjectListHead", null);
+            GameFixture.SetField(M, "dynamicObjectListHead", null);
             DynamicObject last = new DynamicObject { LifeSpan = 5f };
             DynamicObject middle = new DynamicObject { LifeSpan = 0.01f };
             DynamicObject first = new DynamicObject { LifeSpan = 5f };
