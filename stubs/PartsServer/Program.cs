@@ -130,7 +130,7 @@ api.MapPost("/sales/addsale", (AddSaleRequest r) =>
         if (!parts.TryGetValue(r.partId, out var p) || p.sale_id != null) return Results.BadRequest();
         Sales? s;
         if (r.saleId is not long saleId)
-            sales[(s = new Sales { id = sales.Count + 1, price = 0, date = DateOnly.FromDateTime(DateTime.Now), status = SaleOpen }).id] = s;
+            sales[(s = new Sales { id = sales.Count + 1, date = DateOnly.FromDateTime(DateTime.Now), status = SaleOpen }).id] = s;
         else if (!sales.TryGetValue(saleId, out s) || s.status != SaleOpen) return Results.BadRequest();
         p.sale_id = s.id;
         p.status = PartInSale;
