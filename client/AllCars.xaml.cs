@@ -29,8 +29,8 @@ public partial class AllCars : ContentPage
     private async void OnSearchTextChanged(object sender, TextChangedEventArgs e)
     {
         string query = e.NewTextValue;
-        // Cancels the pending delay from the previous keystroke so only the latest text triggers a
-        // search.
+        // Cancels the pending delay, or the running search, from the previous keystroke so only the
+        // latest text fills the list.
         _cts?.Cancel();
         _cts = new CancellationTokenSource();
         try
@@ -40,24 +40,25 @@ public partial class AllCars : ContentPage
             await Task.Delay(300, _cts.Token);
             if (string.IsNullOrWhiteSpace(query))
             {
-                await SearchCars();
+                await SearchCars(token: _cts.Token);
                 return;
             }
             else
             {
-                await SearchCars(query);
+                await SearchCars(query, _cts.Token);
             }
         }
         catch (TaskCanceledException)
         {
         }
     }
-    private async Task SearchCars(string query = null)
+    private async Task SearchCars(string query = null, CancellationToken token = default)
     {
         // All filter fields may be null, meaning that criterion is not applied; query is null when
         // the search box is empty.
         List<Car> _cars = await _apiService.GetCarsAsync(_status, _transmission, _fuel, _year1, _year2, query);
-        CarsCollection.ItemsSource = _cars;
+        if (!token.IsCancellationRequested)
+            CarsCollection.ItemsSource = _cars;
     }
     private async void OnPressed(object sender, EventArgs e)
     {

@@ -32,8 +32,8 @@ public partial class AllParts : ContentPage
     {
         var query = e.NewTextValue;
 
-        // Each keystroke cancels the pending delay, so only the text that stays unchanged for 300
-        // ms triggers a request.
+        // Each keystroke cancels the pending delay or the running search, so only the text that
+        // stays unchanged for 300 ms fills the list.
         _cts?.Cancel();
         _cts = new CancellationTokenSource();
 
@@ -46,20 +46,21 @@ public partial class AllParts : ContentPage
             // Blank or whitespace-only text searches with the active filters and no query.
             if (string.IsNullOrWhiteSpace(query))
             {
-                await SearchParts();
+                await SearchParts(token: _cts.Token);
                 return;
             }
 
-            await SearchParts(query);
+            await SearchParts(query, _cts.Token);
         }
         catch (TaskCanceledException) { }
     }
 
-    private async Task SearchParts(string? query = null)
+    private async Task SearchParts(string? query = null, CancellationToken token = default)
     {
         var parts = await _apiService.GetPartsAsync(status: _status, category: _category, condition: _condition, query: query);
 
-        PartsCollection.ItemsSource = parts;
+        if (!token.IsCancellationRequested)
+            PartsCollection.ItemsSource = parts;
     }
 
     private async void OnPressed(object sender, EventArgs e)

@@ -184,9 +184,8 @@ namespace Cars.Pages
                 var confirm = await DisplayAlert("Подтверждение", "Сохранить изменения?", "Да", "Нет");
                 if (confirm)
                 {
-                    // The title is rebuilt from the edit boxes only on confirm, matching what is
-                    // sent to the server.
-                    TitleCar.Text = $"{TitleCarBrandEdit.Text} {TitleCarModelEdit.Text}";
+                    // The title is rebuilt from what is sent to the server once the upload has
+                    // succeeded.
                     await SaveChanged();
                 }
             }
@@ -283,6 +282,8 @@ namespace Cars.Pages
                 // _selectedFile is null unless a photo was picked in this page's lifetime, so a
                 // save without a new photo passes null.
                 var success = await _apiService.UploadCarAsync(car, _selectedFile);
+                if (success)
+                    TitleCar.Text = $"{car.brand} {car.model}";
 
                 await DisplayAlert(
                     success ? "Успех" : "Ошибка",

@@ -171,9 +171,7 @@ public partial class OnePart : ContentPage
 
             if (confirm)
             {
-                // The read-only title is updated only when the save is confirmed, before the
-                // upload result is known.
-                TitlePart.Text = TitlePartEdit.Text;
+                // The read-only title takes the new name once the upload has succeeded.
                 await SaveChanged();
             }
         }
@@ -213,6 +211,8 @@ public partial class OnePart : ContentPage
             };
 
             bool ok = await _apiService.UploadPartAsync(part, _selectedFile);
+            if (ok)
+                TitlePart.Text = part.partname;
 
             await DisplayAlert(
                 ok ? "Успех" : "Ошибка",
@@ -240,9 +240,8 @@ public partial class OnePart : ContentPage
             return;
 
         // Location changes made by the user clear the rack and shelf choices; SelectedIndex can be
-        // -1 here if the items source is replaced, so the indexer depends on a selection being
-        // present.
-        var selectedLocation = LocationPicker.Items[LocationPicker.SelectedIndex];
+        // -1 here if the items source is replaced, which leaves no location and no racks.
+        var selectedLocation = LocationPicker.SelectedItem as string;
 
         if (string.IsNullOrEmpty(selectedLocation))
         {

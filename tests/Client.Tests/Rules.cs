@@ -1,3 +1,5 @@
+using ClientHost;
+
 namespace Client.Tests;
 
 public class Rules : PageTest
@@ -52,5 +54,47 @@ public class Rules : PageTest
         Do("tap FilterButton");
         Do("tap ResetButton");
         Assert.Contains(item, Do("tap ApplyButton"));
+    }
+
+    [Fact]
+    public void A_slower_earlier_search_does_not_replace_the_newer_results()
+    {
+        using var rec = new Recorder(async path =>
+        {
+            if (path.EndsWith("=old")) await Task.Delay(1000);
+            var q = path[(path.LastIndexOf('=') + 1)..];
+            return $$"""[{"vin":"{{q}}","partname":"{{q}}"}]""";
+        });
+        foreach (var (card, list) in new[] { ("Card1", "CarsCollection"), ("Card2", "PartsCollection") })
+        {
+            Do($"tap {card}");
+            var bar = Host.Find<SearchBar>("SearchBar");
+            UiLoop.Instance.Run(() =>
+            {
+                bar.Text = "old";
+                Task.Delay(500).ContinueWith(_ => UiLoop.Instance.Post(_ => bar.Text = "new", null));
+            }, () => 0);
+            var shown = Host.Show();
+            Assert.Matches($@"{list}\[0\]: .*new", shown);
+            Assert.DoesNotContain("old", shown);
+            Do("tap BackButton");
+        }
+    }
+
+    [Fact]
+    public void The_part_page_reappearing_with_its_locations_gone_shows_none()
+    {
+        var locations = """[{"location":"L","racks":"R","shelfs":2}]""";
+        using var rec = new Recorder(path => Task.FromResult(
+            path.StartsWith("/api/location/") ? locations :
+            path.StartsWith("/api/parts/onepart") ? """{"id":1,"partname":"P","location":"L","rack":"R","shelf":1}""" :
+            path.StartsWith("/api/parts/") ? """[{"id":1,"partname":"P"}]""" : "[]"));
+        Do("tap Card2");
+        Assert.Contains("LocationPicker: L  [L]", Do("tap PartsCollection 0"));
+        locations = "[]";
+        Do("tap SaleButton");
+        var back = Do("back");
+        Assert.DoesNotContain("error:", back);
+        Assert.Contains("LocationPicker: (none)  []", back);
     }
 }
