@@ -44,7 +44,7 @@ namespace Cars
                 return;
 
             // Open the container for reading.
-            StorageContainer container = G.OpenContainer(G.StorageDevice, Defines.CONTAINER_NAME);
+            using StorageContainer container = G.OpenContainer(G.StorageDevice, Defines.CONTAINER_NAME);
 
             // Check to see whether the save exists.
             if (container.FileExists(Defines.BEST_TIMES_FILE_NAME))
@@ -52,7 +52,7 @@ namespace Cars
                 // Open the file.
                 Stream stream = container.OpenFile(Defines.BEST_TIMES_FILE_NAME, FileMode.Open, FileAccess.Read);
 
-                BinaryReader reader = new BinaryReader(stream);
+                using BinaryReader reader = new BinaryReader(stream);
 
                 // The read order must match Save exactly: three ints, then a double and an int for
                 // each level.

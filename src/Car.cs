@@ -548,13 +548,12 @@ namespace Cars
                         selfRightTimer += time;
                         if (chasis.Rotation > props.SelfRightCutoff)
                         {
-                            // Multiplication binds first, so this is cutoff minus
-                            // rotation*strength, not (cutoff - rotation)*strength.
-                            comp = props.SelfRightCutoff - chasis.Rotation * props.SelfRightStrength;
+                            // Torque grows with the tilt past the cutoff and turns the car back.
+                            comp = (props.SelfRightCutoff - chasis.Rotation) * props.SelfRightStrength;
                         }
                         else if (chasis.Rotation < -props.SelfRightCutoff)
                         {
-                            comp = -props.SelfRightCutoff - chasis.Rotation * props.SelfRightStrength;
+                            comp = (-props.SelfRightCutoff - chasis.Rotation) * props.SelfRightStrength;
                         }
                         else
                         {

@@ -118,9 +118,9 @@ namespace Cars
         public void AddExplosion()
         {
             AnimatableObject obj = new AnimatableObject();
-            // Enemies that fire faster than every 0.5 seconds get explosion type 2, and all others
-            // get type 1.
-            if (brain.TimeBetweenShots < 0.5f)
+            // Enemies that fire faster than every 0.5 seconds get explosion type 2, and all others,
+            // those without a brain included, get type 1.
+            if (brain != null && brain.TimeBetweenShots < 0.5f)
                 obj.SetupAnimatable(G.MainScreen.ExplosionTypes[2]);
             else
                 obj.SetupAnimatable(G.MainScreen.ExplosionTypes[1]);

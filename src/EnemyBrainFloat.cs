@@ -121,7 +121,7 @@ namespace Cars
         /// <summary>
         /// Reads two more label and value pairs after the base fields. Owner must already be set
         /// and placed, because the path starts at its current position and is offset by
-        /// VECTOR_PARAMETER.
+        /// VECTOR_PARAMETER, given in graphics units.
         /// </summary>
         public override void Load(EnemyInfo Info, StreamReader sr)
         {
@@ -140,7 +140,7 @@ namespace Cars
 
             startPos = Owner.Position; ;
             currentTargetPos = startPos;
-            endPos = Owner.Position + Info.VECTOR_PARAMETER;
+            endPos = Owner.Position + Info.VECTOR_PARAMETER * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS;
 
             moveTime = 5.0f;
             moveSpeed = 1.0f / moveTime;

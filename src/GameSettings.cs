@@ -118,7 +118,7 @@ namespace Cars
             GRAPHICS_SCREEN_WIDTH = 1280;
             GRAPHICS_SCREEN_HEIGHT = 720;
 
-            StreamReader sr = new StreamReader(fileName);
+            using StreamReader sr = new StreamReader(fileName);
 
             String line;
 
@@ -216,7 +216,7 @@ namespace Cars
         }
         public void LoadPlacementInfo(string fileName)
         {
-            StreamReader sr = new StreamReader(fileName);
+            using StreamReader sr = new StreamReader(fileName);
 
             String line, key;
 

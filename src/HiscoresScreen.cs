@@ -201,7 +201,7 @@ namespace Cars
                     // full list.
                     try
                     {
-                        G.Scores.fillPageThatContainsGamertagFromFilteredList(0, tempList, player);
+                        currentPage = G.Scores.fillPageThatContainsGamertagFromFilteredList(0, tempList, player);
                     }
                     catch
                     {
@@ -349,7 +349,7 @@ namespace Cars
             }
             if (fadeOutLevel < 10.0f)
             {
-                alpha = (byte)((fadeOutLevel / 1.0f) * 255);
+                alpha = (byte)(MathHelper.Clamp(fadeOutLevel / 1.0f, 0, 1) * 255);
             }
             alpha = (byte)(255 - alpha);
 

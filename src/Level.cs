@@ -189,10 +189,10 @@ namespace Cars
 
             vertices = PolygonTools.CreatePolygon(data, levelScreen.Width, G.GameSettings.CONVEX_HULL_TOLERANCE, 128, true, false);
 
-            // The first outline starts a new list and later outlines add to it. A texture with no
-            // solid pixels leaves vertices empty and fails here.
-            collisionList[idx] = BayazitDecomposer.ConvexPartition(vertices[0]);
-            for (int a = 1; a < vertices.Count; a++)
+            // Every outline adds its pieces to a new list; a texture with no solid pixels leaves it
+            // empty.
+            collisionList[idx] = new List<Vertices>();
+            for (int a = 0; a < vertices.Count; a++)
             {
                 List<Vertices> v = BayazitDecomposer.ConvexPartition(vertices[a]);
                 for (int b = 0; b < v.Count; b++)

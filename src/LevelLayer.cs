@@ -221,8 +221,9 @@ namespace Cars
             anchorBody[i].Position = new Vector2(1280.0f * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS * i, 0.0f);
 
            
-            // Objects are created only when the screen enters the world, not at load time.
-            if (supportsObjects)
+            // Objects are created only when the screen enters the world, not at load time, and
+            // not again for a screen whose objects were kept when it left.
+            if (supportsObjects && objectLists[i] == null)
                 AddPlacementObjects(i);
 
             idxAddedToWorld[i] = true;
@@ -241,7 +242,7 @@ namespace Cars
 
             G.MainScreen.World.RemoveBody(anchorBody[i]);
             idxAddedToWorld[i] = false;
-            if (bObj)
+            if (bObj && supportsObjects)
                 EmptyObjectList(i);
         }
 
@@ -252,6 +253,9 @@ namespace Cars
             {
                 if (idxAddedToWorld[i])
                     RemoveIdxScreenFromWorld(i, true);
+                // A screen already streamed out may still hold the objects it kept.
+                else if (supportsObjects)
+                    EmptyObjectList(i);
             }
 
         }

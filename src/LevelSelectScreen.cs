@@ -364,7 +364,7 @@ namespace Cars
             }
             if (fadeOutLevel < 1)
             {
-                fadev = (byte)(((1 - fadeOutLevel) / 1) * 255);
+                fadev = (byte)(MathHelper.Clamp((1 - fadeOutLevel) / 1, 0, 1) * 255);
             }
 
             batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);

@@ -656,10 +656,10 @@ namespace Cars
             }
             // The car's health is kept full once it has finished.
             if (bGotToFinish) playerCar.RestoreHealth();
-            if (!bPaused)
+            if (!bPaused && !bGotToFinish)
             {
                 // Losing the controller or opening the system guide pauses the game and shows the
-                // pause popup.
+                // pause popup, unless the finish popup is up.
                 if (!XInputHelper.GamePads[G.ControllerIdx].IsConnected() || Guide.IsVisible)
                 {
                     bPaused = true;

@@ -164,8 +164,8 @@ namespace Cars
 
  
         /// <summary>
-        /// Returns false only when a button on this popup handles the press. The result of the next
-        /// popup is ignored, so this returns true even when a later popup consumed the press.
+        /// Returns false when a button on this popup, or a later popup in the chain, handles the
+        /// press.
         /// </summary>
         public virtual bool PassButtonPress(int button, GameTime gameTime)
         {
@@ -179,7 +179,8 @@ namespace Cars
             }
             if (null != nextPopup)
             {
-                nextPopup.PassButtonPress(button, gameTime);
+                if (!nextPopup.PassButtonPress(button, gameTime))
+                    return false;
             }
             return true;
         }
@@ -206,7 +207,7 @@ namespace Cars
             }
             if (null != nextPopup)
             {
-                // Unlike PassButtonPress, this passes on the next popup's false result.
+                // As in PassButtonPress, the next popup's false result is passed on.
                 if (!nextPopup.PassThumbStick(X, Y, bRight, gameTime))
                     return false;
             }

@@ -177,11 +177,10 @@ namespace Cars
             }
 
             // The fade-out overrides the fade-in alpha. fadeOutLevel may dip below 0 for a frame
-            // before the switch; casting a negative float to Byte is unchecked by default, so that
-            // frame's alpha is not clamped.
+            // before the switch, so it is clamped before the cast to Byte.
             if (fadeOutLevel < 10.0f)
             {
-                pressStartFadeInAlpha = (Byte)((fadeOutLevel / 1.0f) * 255);
+                pressStartFadeInAlpha = (Byte)(MathHelper.Clamp(fadeOutLevel / 1.0f, 0, 1) * 255);
             }
             //Note, don't clear the screen in draw
             batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);

@@ -59,14 +59,13 @@ namespace Cars
         }
 
         /// <summary>
-        /// The cyan default has no visible effect, because Render sets the colour to white on every
-        /// line.
+        /// Text is drawn white unless TextColor is set.
         /// </summary>
         public TextPopup() 
         {
             numLines = 0;
             gapAtEnd = 0;
-            textColor = Color.Cyan; 
+            textColor = Color.White; 
         }
  
         /// <summary>
@@ -134,9 +133,6 @@ namespace Cars
 
                     if ((lineFlags[i] & TextLineFlag_Title) != 0)
                     {
-                        // The skipped lines advance using FontMenu spacing, but the main loop and
-                        // Render use FontHint, so icon rows and text rows drift when those fonts
-                        // differ.
                         lineOffset += Images.FontMenuTitle.LineSpacing + 5;
                         if ((textPopupFlags & TextPopupFlags_SelectionSpacing) != 0)
                         {
@@ -146,7 +142,7 @@ namespace Cars
                     }
                     else
                     {
-                        lineOffset += Images.FontMenu.LineSpacing;
+                        lineOffset += Images.FontHint.LineSpacing;
                         if ((textPopupFlags & TextPopupFlags_SelectionSpacing) != 0)
                         {
                             lineOffset += 5;  // Moar!
@@ -193,7 +189,7 @@ namespace Cars
                                 }
                                 else
                                 {
-                                    lineOffset += Images.FontMenu.LineSpacing;
+                                    lineOffset += Images.FontHint.LineSpacing;
                                     if ((textPopupFlags & TextPopupFlags_SelectionSpacing) != 0)
                                     {
                                         lineOffset += 5;  // Moar!
@@ -219,6 +215,12 @@ namespace Cars
                                 float ofx = rectangle.X + 13 + font.MeasureString(lines[currentLine]).Length();
                                 Button but = new Button(this);
                                 but.Type = Button.ButtonType_Image;
+                                if (word == "(A)")
+                                    but.Image = Images.ButtonA;
+                                else if (word == "(B)")
+                                    but.Image = Images.ButtonB;
+                                else if (word == "(X)")
+                                    but.Image = Images.ButtonX;
                                 AddButton(but);
                                 but.Position = new Vector2(ofx, (float)lineOffset);
                                 // The spacer width comes from the font, so the icon art has to fit
@@ -278,7 +280,6 @@ namespace Cars
             int drawPoint = rectangle.Y + 20;
             for (int i = 0; i < numLines; i++)
             {
-                textColor = Color.White;
                 // A line with no text still moves the draw point down, so blank lines keep the
                 // layout in line with AddTextFrom's offsets.
                 if ( lines[i]==null )

@@ -163,6 +163,68 @@ public class MenuTests
     }
 
     [Fact]
+    public void HighscoresBackToLocalShowTheGamersPage()
+    {
+        fx.Do(() =>
+        {
+            TopScoreTable scores = G.Scores;
+            G.Scores = new TopScoreTable(1, 50);
+            for (int i = 0; i < 20; i++)
+                G.Scores.addEntry(0, "p" + i, 1000 + i);
+            string tag = Gamer.SignedInGamers[PlayerIndex.One].Gamertag;
+            G.Scores.addEntry(0, tag, 1);
+            Guide.IsTrialMode = false;
+            try
+            {
+                AtMenu();
+                fx.Press(Keys.Down);
+                fx.Press(Keys.Space);
+                fx.Step(0.2f, 3);
+                fx.Press(Keys.Space);
+                Assert.Equal(2, GameFixture.Field<int>(G.HiscoresScreen, "currentPage"));
+                fx.Press(Keys.Space);
+                fx.Press(Keys.Down);
+                fx.Press(Keys.Down);
+                Assert.Equal(2, GameFixture.Field<int>(G.HiscoresScreen, "currentPage"));
+                fx.Press(Keys.Space);
+                Assert.Equal("1: " + tag, GameFixture.Field<TextPopup>(G.HiscoresScreen, "text").Lines[0].Trim());
+                Assert.Equal(0, GameFixture.Field<int>(G.HiscoresScreen, "currentPage"));
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+                G.Scores = scores;
+            }
+        });
+    }
+
+    [Fact]
+    public void PopupsPassOnWhatALaterPopupHandlesAndShowEachMarkersIcon()
+    {
+        fx.Do(() =>
+        {
+            Popup first = new Popup();
+            Popup next = new Popup();
+            first.NextPopup = next;
+            Button x = new Button(next);
+            x.Type = Button.ButtonType_X;
+            next.AddButton(x);
+            Assert.False(first.PassButtonPress(Button.ButtonType_X, new GameTime()));
+            Assert.True(first.PassButtonPress(Button.ButtonType_B, new GameTime()));
+
+            TextPopup text = new TextPopup();
+            text.Rectangle = new Rectangle(0, 0, 1000, 600);
+            text.SetNumberOfLines(4);
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "Press (A) to jump and (B) to go back.");
+            text.AddTextFrom(file, 0, 0, true);
+            File.Delete(file);
+            Assert.Same(Images.ButtonA, text.ButtonList.Image);
+            Assert.Same(Images.ButtonB, text.ButtonList.Next.Image);
+        });
+    }
+
+    [Fact]
     public void UnlockRulesInAndOutOfTrial()
     {
         fx.Do(() =>

@@ -2,7 +2,9 @@
 // play rests on. Level 1: car spawns at x 80, finish at x 576, floater and box on screen 1,
 // follower on screen 2 (src/Content/Level).
 using System.Collections.Generic;
+using System.IO;
 using Cars;
+using FarseerPhysics.Common;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -39,11 +41,12 @@ public class PlayTests
         return list;
     }
 
+    static LevelLayer Layer { get { return GameFixture.Field<LevelManager>(M, "levels").TheLevel.Layers[0]; } }
+
     static List<T> Placed<T>() where T : Placement
     {
         List<T> list = new List<T>();
-        LevelLayer layer = GameFixture.Field<LevelManager>(M, "levels").TheLevel.Layers[0];
-        foreach (Placement head in GameFixture.Field<Placement[]>(layer, "objectLists"))
+        foreach (Placement head in GameFixture.Field<Placement[]>(Layer, "objectLists"))
             for (Placement p = head; p != null; p = p.Next)
                 if (p is T) list.Add((T)p);
         return list;
@@ -110,6 +113,9 @@ public class PlayTests
             }
             Assert.True(shot && hit);
 
+            EnemyBrainFloat floater = GameFixture.Field<EnemyBrainFloat>(enemies.Find(n => GameFixture.Field<EnemyBrain>(n, "brain") is EnemyBrainFloat), "brain");
+            Assert.Equal(new Vector2(0, -8), GameFixture.Field<Vector2>(floater, "endPos") - floater.StartPos);
+
             Enemy e = enemies[0];
             for (int i = 0; i < 3 && e.PhysicsBody != null; i++)
             {
@@ -129,6 +135,41 @@ public class PlayTests
             Assert.Null(e2.PhysicsBody);
             Assert.Null(box.PhysicsBody);
             Assert.NotEmpty(Dynamic<AnimatableObject>());
+
+            Play(1);
+            Enemy brainless = Placed<Enemy>()[0];
+            GameFixture.SetField(brainless, "brain", null);
+            brainless.Dead();
+            Assert.Null(brainless.PhysicsBody);
+        });
+    }
+
+    [Fact]
+    public void ScreensStreamedOutKeepTheirObjectsUntilAllScreensAreRemoved()
+    {
+        fx.Do(() =>
+        {
+            Play(1);
+            LevelLayer layer = Layer;
+            int placed = Placed<Placement>().Count;
+            layer.CheckScreenAddRemove(Car.Position.X + 520);
+            Assert.Equal(placed, Placed<Placement>().Count);
+            layer.CheckScreenAddRemove(Car.Position.X);
+            Assert.Equal(placed, Placed<Placement>().Count);
+            layer.CheckScreenAddRemove(Car.Position.X + 520);
+            layer.RemoveAllScreens();
+            Assert.Empty(Placed<Placement>());
+
+            string file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { "Layer screens", "Start", "_END_", "Collision category", "1", "Blend type", "0",
+                "Colour", "255", "255", "255", "255", "Supports objects", "False" });
+            LevelLayer plain = new LevelLayer(GameFixture.Field<Texture2D[]>(layer, "levelScreens"), GameFixture.Field<List<Vertices>[]>(layer, "collisionList"),
+                GameFixture.Field<string[]>(layer, "screenNames"), GameFixture.Field<int>(layer, "numNames"), 1);
+            plain.LoadLayer(file, "Level/Level01/");
+            File.Delete(file);
+            plain.AddAllScreensToWorld();
+            plain.RemoveAllScreens();
+            Assert.False(GameFixture.Field<bool[]>(plain, "idxAddedToWorld")[0]);
         });
     }
 
@@ -212,6 +253,10 @@ public class PlayTests
             Assert.False(G.LevelScreen.IsIndexLocked(1));
             Assert.Equal(1, G.Scores.getFullListSize(0));
 
+            GameFixture.SetField(XInputHelper.GamePads[G.ControllerIdx], "state", new GamePadState());
+            M.Update(new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromSeconds(F)), G.TheGame);
+            Assert.Same(pop, GameFixture.Field<RetryPopup>(M, "retryPop"));
+
             BestTimeInfo saved = new BestTimeInfo();
             saved.Load();
             Assert.Equal(G.BestTimes.Times[0], saved.Times[0]);
@@ -288,6 +333,26 @@ public class PlayTests
             Assert.True(G.TheGame.SetLevelResult(1, 30f, 0));
             Assert.Equal(30f, G.BestTimes.Times[1]);
             Assert.Equal(2, G.BestTimes.Medals[1]);
+        });
+    }
+
+    [Fact]
+    public void SelfRightTorqueTurnsTheCarBackByTheTiltPastTheCutoff()
+    {
+        fx.Do(() =>
+        {
+            Play(1);
+            CarProperties p = Car.Props;
+            p.RotationControlType = 0;
+            p.SelfRightTimeFull = 0f;
+            p.SelfRightStrength = 0.5f;
+            foreach (float side in new[] { 1f, -1f })
+            {
+                GameFixture.SetField(Car.Chasis, "Torque", 0f);
+                Car.Chasis.Rotation = side * (p.SelfRightCutoff + 0.2f);
+                Car.SelfRight(F);
+                Assert.Equal(-side * 0.1f, GameFixture.Field<float>(Car.Chasis, "Torque"), 4);
+            }
         });
     }
 
