@@ -42,6 +42,14 @@ public class Rules : PageTest
     [Fact]
     public async Task Sales_dates_filter_only_once_picked_and_reset_drops_them()
     {
+        using (var rec = new Recorder())
+        {
+            Do("tap Card3");
+            Do("tap FilterButton");
+            Do("tap ApplyButton");
+            Assert.DoesNotContain("date=", rec.Requests.Last().Path);
+            Do("tap BackButton");
+        }
         var id = await NewSale(await NewPart(null, "Hub", 50));
         var item = $"Продажа №{id} ";
         Do("tap Card3");
