@@ -33,19 +33,20 @@ public partial class AllCars : ContentPage
         // latest text fills the list.
         _cts?.Cancel();
         _cts = new CancellationTokenSource();
+        var token = _cts.Token;
         try
         {
             // Waits 300 ms before querying so that each keystroke doesn't hit the service; a newer
             // keystroke cancels this wait and throws TaskCanceledException.
-            await Task.Delay(300, _cts.Token);
+            await Task.Delay(300, token);
             if (string.IsNullOrWhiteSpace(query))
             {
-                await SearchCars(token: _cts.Token);
+                await SearchCars(token: token);
                 return;
             }
             else
             {
-                await SearchCars(query, _cts.Token);
+                await SearchCars(query, token);
             }
         }
         catch (TaskCanceledException)

@@ -36,21 +36,22 @@ public partial class AllParts : ContentPage
         // stays unchanged for 300 ms fills the list.
         _cts?.Cancel();
         _cts = new CancellationTokenSource();
+        var token = _cts.Token;
 
         try
         {
             // Cancellation surfaces here as TaskCanceledException and is swallowed below, so a
             // superseded keystroke ends quietly.
-            await Task.Delay(300, _cts.Token);
+            await Task.Delay(300, token);
 
             // Blank or whitespace-only text searches with the active filters and no query.
             if (string.IsNullOrWhiteSpace(query))
             {
-                await SearchParts(token: _cts.Token);
+                await SearchParts(token: token);
                 return;
             }
 
-            await SearchParts(query, _cts.Token);
+            await SearchParts(query, token);
         }
         catch (TaskCanceledException) { }
     }
