@@ -209,7 +209,7 @@ namespace Cars
         {
             AnimatableObject newExplosion = new AnimatableObject();
 
-            G.SoundManager.PlaySFX(1, 0.2f);
+            G.SoundManager.PlaySFX(SoundManager.SFX_SHIPEXP, 0.2f);
 
             newExplosion.SetupAnimatable(G.MainScreen.ExplosionTypes[1]);
             newExplosion.LifeSpan = 3.0f;
@@ -542,7 +542,7 @@ namespace Cars
 
             switch (props.RotationControlType)
             {
-                case 0:
+                case CarProperties.ROTATION_CONTROL_TYPE_AUTO:
                     {
                         float comp = 0.0f;
                         selfRightTimer += time;
@@ -597,9 +597,9 @@ namespace Cars
                     }
                     break;
 
-                case 1:
+                case CarProperties.ROTATION_CONTROL_TYPE_DIRECTION:
                     break;
-                case 2:
+                case CarProperties.ROTATION_CONTROL_TYPE_MANUAL:
                     {
 
                         if (XInputHelper.GamePads[G.ControllerIdx].IsConnected() == true)
@@ -713,7 +713,7 @@ namespace Cars
 
                 switch (props.DriveControlType)
                 {
-                    case 0:
+                    case CarProperties.DRIVE_CONTROL_TYPE_NORMAL:
                         tx = XInputHelper.GamePads[G.ControllerIdx].ThumbStickLeftX;
                         break;
                     default:
@@ -753,7 +753,7 @@ namespace Cars
 
                 switch (props.DriveControlType)
                 {
-                    case 0:
+                    case CarProperties.DRIVE_CONTROL_TYPE_NORMAL:
                         // Type 0 sets throttle from stick position; other types integrate the
                         // stick, so releasing it keeps the current throttle.
                         throttle = tx;
@@ -765,7 +765,7 @@ namespace Cars
                 }
                 switch (props.WeaponType)
                 {
-                    case 0:
+                    case CarProperties.WEAPON_TYPE_NONE:
                         break;
                     default:
                         {
@@ -795,8 +795,7 @@ namespace Cars
                                     finalimp1 = finalimp1 + chasis.LinearVelocity;
                                 }
 
-                                int projEnum = 2;
-                                p.SetupProjectile(GetCentrePosition(), finalimp1, 25.0f, 1.0f, projEnum);
+                                p.SetupProjectile(GetCentrePosition(), finalimp1, 25.0f, 1.0f, Projectile.FLAG_HITENEMY);
                                 p.LifeSpan = 60.0f;
 
                                 G.MainScreen.AddDynamicObject(p);

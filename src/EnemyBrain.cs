@@ -83,9 +83,7 @@ namespace Cars
                 if (Vector2.Dot(V, owner.PhysicsBody.LinearVelocity) > 0.0f)
                     VS += owner.PhysicsBody.LinearVelocity;
 
-                int type = (int)(Projectile.FLAG_HITPLAYER);
-
-                p.SetupProjectile(owner.GetCentrePosition(), VS, 25.0f, 1.0f, type);
+                p.SetupProjectile(owner.GetCentrePosition(), VS, 25.0f, 1.0f, Projectile.FLAG_HITPLAYER);
                 p.LifeSpan = 60.0f;
                 p.HealthPerHit = shotPower;
                 G.MainScreen.AddDynamicObject(p);

@@ -53,8 +53,8 @@ namespace Cars
 
                 Rectangle hudbounds = new Rectangle(0, 0, 1280, 720);
                 batch.Draw(Images.HUDOverlay, hudbounds, new Color(255, 255, 255, 255));
-            // The bar only shows for drive control type 1.
-            if (car.Props.DriveControlType == 1)
+            // The bar only shows for the target-speed drive control type.
+            if (car.Props.DriveControlType == CarProperties.DRIVE_CONTROL_TYPE_TARGETSPEED)
             {
                 DrawSpeedBar(batch, car);
             }

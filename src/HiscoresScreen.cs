@@ -137,7 +137,7 @@ namespace Cars
         /// </summary>
         public void NewPage()
         {
-            TopScoreEntry[] tempList = new TopScoreEntry[8];
+            TopScoreEntry[] tempList = new TopScoreEntry[PAGE_SIZE];
             SignedInGamer player = Gamer.SignedInGamers[G.ControllerIdx];
             if (G.Scores != null)
             {
@@ -192,7 +192,7 @@ namespace Cars
             }
             bShowWarning = false;
             SignedInGamer player = Gamer.SignedInGamers[G.ControllerIdx];
-            TopScoreEntry[] tempList = new TopScoreEntry[8];
+            TopScoreEntry[] tempList = new TopScoreEntry[PAGE_SIZE];
             if (bLocal)
             {
                 if (player != null)

@@ -198,16 +198,16 @@ namespace Cars
                 {
 
 
-                    // Locked rows stay selectable. In trial mode, A requests voice 13 and opens
-                    // the purchase; otherwise it requests voice 14. A voice is requested only
-                    // while LowVolumeTime is negative.
+                    // Locked rows stay selectable. In trial mode, A requests the buy voice and
+                    // opens the purchase; otherwise it requests the more-levels voice. A voice is
+                    // requested only while LowVolumeTime is negative.
                     if (IsIndexLocked(currentSelected))
                     {
                         if (Guide.IsTrialMode)
                         {
                             if (G.SoundManager.LowVolumeTime < 0)
                             {
-                                G.SoundManager.RequestVoice(13);
+                                G.SoundManager.RequestVoice(SoundManager.VOICE_BUY);
                             }
                             G.TheGame.Purchase(false);
                         }
@@ -215,7 +215,7 @@ namespace Cars
                         {
                             if (G.SoundManager.LowVolumeTime < 0)
                             {
-                                G.SoundManager.RequestVoice(14);
+                                G.SoundManager.RequestVoice(SoundManager.VOICE_MOVELEVELS);
                             }
                         }
 
@@ -469,9 +469,9 @@ namespace Cars
                 }
 
 
-                // Times and Medals are indexed by the row index, so both arrays need at least 8
-                // entries.
-                if (i < 8)
+                // Times and Medals are indexed by the row index, so only rows below NUM_LEVELS
+                // have a time and a medal.
+                if (i < Defines.NUM_LEVELS)
                 {
                     textPos.X = 780;
                     string txtStr = G.TimeToString(G.BestTimes.Times[lIdx]);

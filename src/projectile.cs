@@ -133,7 +133,7 @@ namespace Cars
     public void AddExplosion()
     {
       AnimatableObject ani = new AnimatableObject();
-      G.SoundManager.PlaySFX(0, 0.05f);
+      G.SoundManager.PlaySFX(SoundManager.SFX_HITEXP, 0.05f);
       ani.Position = position;
       ani.SetupAnimatable(G.MainScreen.ExplosionTypes[0]);
       ani.LifeSpan = 2.0f;
