@@ -91,7 +91,7 @@ namespace Cars
         public override void Draw(SpriteBatch batch, int drawoffset)
         {
             // drawoffset is a horizontal shift in pixels and is subtracted from x only.
-            Vector2 offset = new Vector2((float)drawoffset, 0);
+            Vector2 offset = new Vector2(drawoffset, 0);
             batch.Draw(anim.FrameTextures[currentFrame], GetDrawPosition()-offset, null, Color.White, rotation,
                 new Vector2(0, 0), 1.0f, SpriteEffects.None, 0.0f);
         }

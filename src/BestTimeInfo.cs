@@ -95,7 +95,7 @@ namespace Cars
             {
                 // The cast to double must be kept to stay compatible with Load.
                 writer.Write((double)Times[i]);
-                writer.Write((Int32)Medals[i]);
+                writer.Write(Medals[i]);
             }
 
             writer.Close();

@@ -136,7 +136,6 @@ namespace Cars
                 wheels[i].AngularVelocity = 0.0f;
                 wheels[i].LinearVelocity = new Vector2(0.0f, 0.0f);
                 springs[i].MotorSpeed = 0.0f;
-                springs[i].MotorSpeed = 0.0f;
             }
             throttle = 0.0f;
             wheelBrokemTimer = 0.0f;
@@ -161,7 +160,7 @@ namespace Cars
 
         public Vector2 GetCentrePosition()
         {
-            Vector2 off = new Vector2((float)CollisionTexture.Width * 0.5f * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, (float)CollisionTexture.Height * 0.5f * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS);
+            Vector2 off = new Vector2(CollisionTexture.Width * 0.5f * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, CollisionTexture.Height * 0.5f * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS);
             Matrix m;
 
             Matrix.CreateRotationZ(chasis.Rotation, out m);

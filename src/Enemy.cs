@@ -175,7 +175,7 @@ namespace Cars
         {
             if (physicsBody == null)
                 return;
-            Vector2 gOffset = new Vector2((float)drawoffset, 0);
+            Vector2 gOffset = new Vector2(drawoffset, 0);
             Vector2 gpos = physicsBody.Position * G.GameSettings.SCALE_PHYSICS_TO_GRAPHICS - gOffset;
             // Enemies more than 720 pixels left of the view, or beyond 2000 pixels to the right,
             // are not drawn.

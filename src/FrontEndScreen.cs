@@ -414,12 +414,12 @@ namespace Cars
             // Everything is drawn at a fixed 1280x720.
             Rectangle r = new Rectangle(0, 0, 1280, 720);
 
-            batch.Draw(Images.TitleBackground, r, new Color(255, 255, 255, (int)255));
+            batch.Draw(Images.TitleBackground, r, new Color(255, 255, 255, 255));
 
 
             if (G.TheGame.IsOnline())
             {
-                batch.Draw(Images.ConnectedOverlay, r, new Color(255, 255, 255, (int)255));
+                batch.Draw(Images.ConnectedOverlay, r, new Color(255, 255, 255, 255));
             }
 
             int menuH = menuHeight;

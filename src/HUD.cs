@@ -27,7 +27,7 @@ namespace Cars
             // MinThrottle reaches maxDist; throttle -25 with the numbers above gives 75 pixels.
             if (car.Throttle > 0f)
             {
-                float f = (float)(w * car.Throttle) / car.Props.MaxThrottle;
+                float f = w * car.Throttle / car.Props.MaxThrottle;
                 int val = (int)(f);
 
                 Rectangle r = new Rectangle(x, y, val, h);
@@ -35,7 +35,7 @@ namespace Cars
             }
             else
             {
-                float f = (float)(maxDist * car.Throttle) / car.Props.MinThrottle;
+                float f = maxDist * car.Throttle / car.Props.MinThrottle;
                 int val = (int)(f);
                 Rectangle r = new Rectangle(x - val, y, val, h);
                 batch.Draw(Images.BlankWhite, r, new Color(255, 0, 255, 255));
@@ -59,7 +59,6 @@ namespace Cars
                 DrawSpeedBar(batch, car);
             }
 
-                Vector2 v = new Vector2(0f, 0f);
                 Vector2 vScore = new Vector2(1070f, 585f);
                 
                 String s = G.MainScreen.TimeToStringNoExtra();

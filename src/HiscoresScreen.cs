@@ -406,11 +406,10 @@ namespace Cars
             }
             if (alpha > 0)
             {
-                Rectangle trect = new Rectangle(0, 0, 1280, 720);
-                batch.Draw(Images.BlankWhite, trect, new Color(
-                    (int)(Defines.BACK_FADE_COL.R),
-                    (int)(Defines.BACK_FADE_COL.G),
-                    (int)(Defines.BACK_FADE_COL.B),
+                batch.Draw(Images.BlankWhite, rect, new Color(
+                    Defines.BACK_FADE_COL.R,
+                    Defines.BACK_FADE_COL.G,
+                    Defines.BACK_FADE_COL.B,
                     (int)alpha));
             }
 

@@ -124,7 +124,6 @@ namespace Cars
         public void LoadCollisionInfo(int levelID)
         {
             string sp = G.ContentManager.RootDirectory + "/Level/";
-            string name = "CollisionInfo_" + levelID;
 
             string fileName = sp + "CollisionInfo_" + levelID + ".dat";
 
@@ -325,7 +324,7 @@ namespace Cars
                 line = reader.ReadLine();
                 backgroundColor.B = (byte)Convert.ToInt32(line);
                 // Alpha is always fully opaque, whatever the file contains.
-                backgroundColor.A = (byte)(255);
+                backgroundColor.A = 255;
 
             }
 

@@ -378,7 +378,7 @@ namespace Cars
 
 
             Rectangle r = new Rectangle(0, 0, 1280, 720);
-            batch.Draw(Images.BlankWhite, r, new Color(0, 186, 255, (int)255));
+            batch.Draw(Images.BlankWhite, r, Defines.BACK_FADE_COL);
 
 
 
@@ -400,7 +400,6 @@ namespace Cars
                 string levStr = "Countryside";
                 Color sel;
                
-                int lIdx = i;
 
                 if (i == 1)
                 {
@@ -474,7 +473,7 @@ namespace Cars
                 if (i < Defines.NUM_LEVELS)
                 {
                     textPos.X = 780;
-                    string txtStr = G.TimeToString(G.BestTimes.Times[lIdx]);
+                    string txtStr = G.TimeToString(G.BestTimes.Times[i]);
 
                     if (currentSelected == i)
                     {
@@ -498,13 +497,13 @@ namespace Cars
                     {
                         // 0 means no medal, 1 bronze, 2 silver, and any higher value gold. Medals
                         // are drawn untinted.
-                        if (G.BestTimes.Medals[lIdx] > 0)
+                        if (G.BestTimes.Medals[i] > 0)
                         {
-                            if (G.BestTimes.Medals[lIdx] == 1)
+                            if (G.BestTimes.Medals[i] == 1)
                             {
                                 batch.Draw(Images.MedalBronze, medalPos, Color.White);
                             }
-                            else if (G.BestTimes.Medals[lIdx] == 2)
+                            else if (G.BestTimes.Medals[i] == 2)
                             {
                                 batch.Draw(Images.MedalSilver, medalPos, Color.White);
                             }

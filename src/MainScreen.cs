@@ -584,10 +584,10 @@ namespace Cars
             if (NextNewGame > 0) return false;
             
             if (!G.GameSettings.ENABLE_COLOUR_SWITCHING) playerCar.ResetWheelCollidesWith();
-            float deltaTime = (float)(gameTime.ElapsedGameTime.TotalSeconds);
+            float deltaTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
             // Frame time is capped at 1/30 s, so a stalled frame never makes one large physics
             // step. On slow frames the race timer also runs behind wall-clock time.
-            deltaTime = Math.Min((float)(gameTime.ElapsedGameTime.TotalSeconds), 0.0333333351f);
+            deltaTime = Math.Min(deltaTime, 1.0f / 30.0f);
 
 
             UpdateSounds(deltaTime);
@@ -721,7 +721,7 @@ namespace Cars
                 float dist = goTimer / levels.TheLevel.MedalTimes[i];
                 if (dist > 1f) dist = 1.0f;
                 float metres = dist * Width - 80f;
-                float graphicPos = metres * G.GameSettings.SCALE_PHYSICS_TO_GRAPHICS - (float)offset;
+                float graphicPos = metres * G.GameSettings.SCALE_PHYSICS_TO_GRAPHICS - offset;
                 // Markers more than 100 pixels beyond either edge of the 1280 pixel screen are
                 // skipped.
                 if (graphicPos < -100.0f) continue;

@@ -117,7 +117,7 @@ namespace Cars
             }
 
             float totsecs = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            if (fadeLevel < 01.0f)
+            if (fadeLevel < 1.0f)
             {
                 fadeLevel += totsecs; // have a one second fade in
             }

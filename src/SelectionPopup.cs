@@ -49,7 +49,7 @@ namespace Cars
                 }
                 else
                 {
-                    float amountY = (float)Math.Abs(Y);
+                    float amountY = Math.Abs(Y);
 
                     // A dead zone of half deflection stops small stick drift from changing the
                     // selection.

@@ -222,7 +222,7 @@ namespace Cars
                                 else if (word == "(X)")
                                     but.Image = Images.ButtonX;
                                 AddButton(but);
-                                but.Position = new Vector2(ofx, (float)lineOffset);
+                                but.Position = new Vector2(ofx, lineOffset);
                                 // The spacer width comes from the font, so the icon art has to fit
                                 // within four spaces of it.
                                 lines[currentLine] = lines[currentLine] + "    ";
