@@ -308,13 +308,13 @@ namespace Cars
         }
 
         /// <summary>
-        /// Button 6 restarts the fade-in from fully covered.
+        /// The image timer button restarts the fade-in from fully covered.
         /// </summary>
         public override void ButtonClicked(int button, Messenger clicker)
         {
             switch (button)
             {
-                case 6:
+                case Button.ButtonType_ImageTimer:
                     fadeLevel = 0;
                     break;
             }

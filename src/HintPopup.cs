@@ -31,7 +31,7 @@ namespace Cars
       Text = "";
       Dist = 0;
       Level = 1;
-      Type = 0; // 0 - A, 3 - B, 8 - X
+      Type = Button.ButtonType_A; // 0 - A, 3 - B, 8 - X
       PressTimer = 0.1f;
     }
   }
@@ -78,7 +78,7 @@ namespace Cars
         return false;
       }
       // for type 1, left stick pushed sideways
-      if (type==1 && !bRight)
+      if (type==Button.ButtonType_LeftStick && !bRight)
       {
         // Only a sideways push past 0.8 in either direction counts, and Y is not checked. Stick
         // input is still handed to the base class after HintDone.
@@ -89,7 +89,7 @@ namespace Cars
       }
 
       // for type 2, right stick pushed sideways
-      if (type==2)
+      if (type==Button.ButtonType_RightStick)
       {
         if (bRight)
         {
@@ -120,9 +120,9 @@ namespace Cars
         return base.PassButtonPress(button, gameTime);
       }
 
-      if (type == 9)
+      if (type == Button.ButtonType_RGB)
       {
-        if (button == 0 || button == 3 || button == 8)
+        if (button == Button.ButtonType_A || button == Button.ButtonType_B || button == Button.ButtonType_X)
         {
           G.MainScreen.HintDone();
           // A matching button is consumed here and not passed to the base class.
@@ -130,9 +130,9 @@ namespace Cars
         }
       }
 
-      if (type == 10)
+      if (type == Button.ButtonType_RG)
       {
-        if (button == 0 || button == 3)
+        if (button == Button.ButtonType_A || button == Button.ButtonType_B)
         {
           G.MainScreen.HintDone();
           return false;
@@ -140,17 +140,17 @@ namespace Cars
       }
  
      
-      if (type == 11)
+      if (type == Button.ButtonType_RB)
       {
-        if (button == 3 || button == 8)
+        if (button == Button.ButtonType_B || button == Button.ButtonType_X)
         {
           G.MainScreen.HintDone();
           return false;
         }
       }
-      if (type == 12)
+      if (type == Button.ButtonType_GB)
       {
-        if (button == 0 || button == 8)
+        if (button == Button.ButtonType_A || button == Button.ButtonType_X)
         {
           G.MainScreen.HintDone();
           return false;
@@ -188,7 +188,7 @@ namespace Cars
 
       if (pressTimer<=0)
       {
-        if (type==0)
+        if (type==Button.ButtonType_A)
         {
           // Icons are 80 px wide and centred around x = 640: one at 600, two at 540 and 660, three
           // at 480, 600 and 720.
@@ -196,19 +196,19 @@ namespace Cars
           spriteBatch.Draw(Images.ButtonA, r2, new Color(255, 255, 255, 255));
         }
 
-        if (type==3)
+        if (type==Button.ButtonType_B)
         {
           Rectangle r2 = new Rectangle(600, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonB, r2, new Color(255, 255, 255, 255));
         }
 
-        if (type == 8)
+        if (type == Button.ButtonType_X)
         {
           Rectangle r2 = new Rectangle(600, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonX, r2, new Color(255, 255, 255, 255));
         }
 
-        if (type == 9)
+        if (type == Button.ButtonType_RGB)
         {
           Rectangle r2 = new Rectangle(480, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonB, r2, new Color(255, 255, 255, 255));
@@ -217,38 +217,38 @@ namespace Cars
           r2 = new Rectangle(720, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonX, r2, new Color(255, 255, 255, 255));
         }
-        if (type == 10)
+        if (type == Button.ButtonType_RG)
         {
           Rectangle r2 = new Rectangle(540, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonB, r2, new Color(255, 255, 255, 255));
           r2 = new Rectangle(660, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonA, r2, new Color(255, 255, 255, 255));
         }
-        if (type == 11)
+        if (type == Button.ButtonType_RB)
         {
           Rectangle r2 = new Rectangle(540, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonB, r2, new Color(255, 255, 255, 255));
           r2 = new Rectangle(660, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonX, r2, new Color(255, 255, 255, 255));
         }
-        if (type == 12)
+        if (type == Button.ButtonType_GB)
         {
           Rectangle r2 = new Rectangle(540, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonA, r2, new Color(255, 255, 255, 255));
           r2 = new Rectangle(660, 510, 80, 80);
           spriteBatch.Draw(Images.ButtonX, r2, new Color(255, 255, 255, 255));
         }
-        if (type == 1)
+        if (type == Button.ButtonType_LeftStick)
         {
           Rectangle r2 = new Rectangle(600, 510, 80, 80);
           spriteBatch.Draw(Images.LeftStick, r2, new Color(255, 255, 255, 255));
         }
-        if (type == 2)
+        if (type == Button.ButtonType_RightStick)
         {
           Rectangle r2 = new Rectangle(600, 510, 80, 80);
           spriteBatch.Draw(Images.RightStick, r2, new Color(255, 255, 255, 255));
         }
-        if (type == 14)
+        if (type == Button.ButtonType_Triggers)
         {
           Rectangle r2 = new Rectangle(600, 510, 80, 80);
           spriteBatch.Draw(Images.Triggers, r2, new Color(255, 255, 255, 255));

@@ -283,7 +283,7 @@ namespace Cars
         {
             switch (button)
             {
-                case 6:
+                case Button.ButtonType_ImageTimer:
                     fadeLevel = 0;
                     break;
             }

@@ -304,20 +304,20 @@ namespace Cars
             
             if (XInputHelper.GamePads[G.ControllerIdx].APressed)
             {
-                hintPop.PassButtonPress(0, gameTime);
+                hintPop.PassButtonPress(Button.ButtonType_A, gameTime);
                 currentColorSwitch = 1;
                 if (hintPop == null) return;
 
             }
             if (XInputHelper.GamePads[G.ControllerIdx].XPressed)
             {
-                hintPop.PassButtonPress(8, gameTime);
+                hintPop.PassButtonPress(Button.ButtonType_X, gameTime);
                 currentColorSwitch = 2;
                 if (hintPop == null) return;
             }
             if (XInputHelper.GamePads[G.ControllerIdx].BPressed)
             {
-                hintPop.PassButtonPress(3, gameTime);
+                hintPop.PassButtonPress(Button.ButtonType_B, gameTime);
                 currentColorSwitch = 0;
                 if (hintPop == null) return;
 
@@ -325,11 +325,11 @@ namespace Cars
             // Both triggers send the same button code.
             if (XInputHelper.GamePads[G.ControllerIdx].RightTriggerPressed)
             {
-                if (hintPop != null) hintPop.PassButtonPress(14, gameTime);
+                if (hintPop != null) hintPop.PassButtonPress(Button.ButtonType_Triggers, gameTime);
             }
             if (XInputHelper.GamePads[G.ControllerIdx].LeftTriggerPressed)
             {
-                if (hintPop != null) hintPop.PassButtonPress(14, gameTime);
+                if (hintPop != null) hintPop.PassButtonPress(Button.ButtonType_Triggers, gameTime);
             }
          
 
@@ -356,7 +356,7 @@ namespace Cars
             }
             if (XInputHelper.GamePads[G.ControllerIdx].APressed)
             {
-                retryPop.PassButtonPress(0, gameTime);
+                retryPop.PassButtonPress(Button.ButtonType_A, gameTime);
             }
         }
         public String TimeToString()
@@ -480,7 +480,7 @@ namespace Cars
             while (hint.Level < thisLevel && hintIdx < G.TOTAL_HINTS-1 && !bWronghintPlayed)
             {
                 hintIdx++;
-                if (hint.Type == 13)
+                if (hint.Type == Button.ButtonType_VOICE)
                 {
                     hint =    G.Hints[hintIdx];
                     bPoplist = true;
@@ -503,7 +503,7 @@ namespace Cars
             // Type 13 is voice only, with no popup. It counts as completed only when it was the
             // next hint in order. Otherwise bWronghintPlayed stops the skipping so it is not
             // played again until NewGame resets it.
-            if (hint.Type == 13)
+            if (hint.Type == Button.ButtonType_VOICE)
             {
                 if (!bPoplist) HintDone();
                 else bWronghintPlayed = true;

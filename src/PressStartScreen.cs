@@ -66,9 +66,9 @@ namespace Cars
         {
             switch (button)
             {
-                // Button 6 ends logo playback: dropping fadeLevel to 0 leaves the >100 image mode
-                // and starts the one-second title fade-in.
-                case 6:
+                // The image timer ends logo playback: dropping fadeLevel to 0 leaves the >100
+                // image mode and starts the one-second title fade-in.
+                case Button.ButtonType_ImageTimer:
                     fadeLevel = 0.0f;
                     break;
                 default:

@@ -137,9 +137,9 @@ namespace Cars
 
             if (numSelections > 0)
             {
-                // Button 0 confirms the selection; any other button goes to the base class for
+                // A confirms the selection; any other button goes to the base class for
                 // navigation.
-                if (button == 0)
+                if (button == Button.ButtonType_A)
                 {
                     if (currentSelected == retryIdx)
                     {
