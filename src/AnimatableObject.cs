@@ -80,13 +80,13 @@ namespace Cars
         /// </summary>
         public Vector2 GetDrawPosition()
         {
-            Vector2 test = new Vector2(-0.5f * width, -0.5f * height);
+            Vector2 centreOffset = new Vector2(-0.5f * width, -0.5f * height);
             Matrix mat;
             Matrix.CreateRotationZ(rotation, out mat);
-            test = Vector2.Transform(test, mat);
+            centreOffset = Vector2.Transform(centreOffset, mat);
 
             // position is in physics units and is scaled to pixels before the offset is added.
-            return (position * G.GameSettings.SCALE_PHYSICS_TO_GRAPHICS) + test;
+            return (position * G.GameSettings.SCALE_PHYSICS_TO_GRAPHICS) + centreOffset;
         }
         public override void Draw(SpriteBatch batch, int drawoffset)
         {

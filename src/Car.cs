@@ -59,7 +59,7 @@ namespace Cars
         float health;
         float timeBetweenBullets;
         float bulletTimer;
-        float wheelBrokemTimer;
+        float wheelBrokenTimer;
         int collidesWith;
 
         int respawn;
@@ -97,7 +97,7 @@ namespace Cars
 
             timeBetweenBullets = 0.3f;
             bulletTimer = 0.0f;
-            wheelBrokemTimer = 0.0f;
+            wheelBrokenTimer = 0.0f;
             health = 5.0f;
             selfRightTimer = 0.0f;
 
@@ -138,7 +138,7 @@ namespace Cars
                 springs[i].MotorSpeed = 0.0f;
             }
             throttle = 0.0f;
-            wheelBrokemTimer = 0.0f;
+            wheelBrokenTimer = 0.0f;
             health = props.MaxHealth;
             G.BestTimes.NextCar++;
             if (G.BestTimes.NextCar >= numGraphicsTextures)
@@ -173,34 +173,34 @@ namespace Cars
         {
             // Only indices 0-2 change anything; any other value leaves colour and collision
             // untouched.
-            int exclude = 0;
+            int collideMask = 0;
             switch (idx)
             {
                 case 0:
                     carColor = Color.Red;
                     // The mask becomes that single bit, so the car collides only with that
                     // category and ignores the chassis and wheel categories set in Setup.
-                    exclude = 1 << 3;// Category.Cat4;
+                    collideMask = 1 << 3;// Category.Cat4;
                     break;
 
                 case 1:
                     carColor = new Color(0, 255, 0);
-                    exclude = 1 << 4;//Category.Cat5;
+                    collideMask = 1 << 4;//Category.Cat5;
                     break;
 
                 case 2:
                     carColor = Color.Blue;
-                    exclude = 1 << 5;//Category.Cat6;
+                    collideMask = 1 << 5;//Category.Cat6;
                     break;
 
                 default:
                     return;
             }
-            chasis.CollidesWith = (Category)exclude;
+            chasis.CollidesWith = (Category)collideMask;
 
             for (int i = 0; i < numWheels; i++)
             {
-                wheels[i].CollidesWith = (Category)exclude;
+                wheels[i].CollidesWith = (Category)collideMask;
             }
         }
 
@@ -244,7 +244,7 @@ namespace Cars
             String filetoload;
             int i;
             String str;
-            String comma;
+            String assetName;
 
             filetoload = filename + "CarSetup.txt";
 
@@ -256,13 +256,13 @@ namespace Cars
                 str = sr.ReadLine();
                 str = sr.ReadLine();
 
-                comma = directory + str;
-                CollisionTexture = G.TheGame.Content.Load<Texture2D>(comma);
+                assetName = directory + str;
+                CollisionTexture = G.TheGame.Content.Load<Texture2D>(assetName);
                 str = sr.ReadLine();
                 str = sr.ReadLine();
                 // The graphics prefix is the line after the collision texture; the numbered car
                 // textures are this prefix plus a two-digit index.
-                comma = directory + str;
+                assetName = directory + str;
 
                 str = sr.ReadLine();
                 str = sr.ReadLine();
@@ -274,7 +274,7 @@ namespace Cars
 
                 for (i = 0; i < numGraphicsTextures; i++)
                 {
-                    String texturename = comma;
+                    String texturename = assetName;
                     // Indices below 9 get a leading zero so names run 01..09 then 10, 11; a count
                     // above 99 yields three digits without padding.
                     if (i < 9)
@@ -323,12 +323,12 @@ namespace Cars
 
                 // Numbers are parsed with the invariant culture so a decimal point reads the same
                 // on every machine locale.
-                float carmass = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
+                float chassisDensity = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
 
                 // The compound polygon is built at the body origin, so chasis.Position is the
                 // texture's top-left corner, not its centre; GetCentrePosition adds half the
                 // texture size to get the middle.
-                chasis = BodyFactory.CreateCompoundPolygon(G.MainScreen.World, vertList, carmass, this);
+                chasis = BodyFactory.CreateCompoundPolygon(G.MainScreen.World, vertList, chassisDensity, this);
                 chasis.BodyType = BodyType.Dynamic; //Dynamic means the chasis will be effected by physics.
                 chasis.Position = startPos;
 
@@ -433,8 +433,8 @@ namespace Cars
                     float brad = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
                     str = sr.ReadLine();
                     str = sr.ReadLine();
-                    float bfric = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
-                    FarseerPhysics.Factories.FixtureFactory.AttachCircle(brad * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, bfric, chasis, myb* G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, this);
+                    float boundaryDensity = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
+                    FarseerPhysics.Factories.FixtureFactory.AttachCircle(brad * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, boundaryDensity, chasis, myb* G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, this);
                 }
 
                 // Chassis and wheels use separate categories (Cat2, Cat3) while sharing one
@@ -468,9 +468,9 @@ namespace Cars
                     wheelRadius[i] = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
                     str = sr.ReadLine();
                     str = sr.ReadLine();
-                    float massval = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
+                    float wheelDensity = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
 
-                    wheels[i] = BodyFactory.CreateCircle(G.MainScreen.World, wheelRadius[i] * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, massval, this);
+                    wheels[i] = BodyFactory.CreateCircle(G.MainScreen.World, wheelRadius[i] * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, wheelDensity, this);
                     str = sr.ReadLine();
                     str = sr.ReadLine();
                     float xval = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
@@ -667,7 +667,7 @@ namespace Cars
 
             if (lengthsOut[0] > props.WheelBrokenDistance || lengthsOut[1] > props.WheelBrokenDistance)
             {
-                wheelBrokemTimer += elapsed;
+                wheelBrokenTimer += elapsed;
                 // Once either wheel is stretched too far both wheels stop colliding, so terrain no
                 // longer holds them and they drop away from the body.
                 wheels[0].CollidesWith = Category.None;
@@ -675,16 +675,16 @@ namespace Cars
 
                 // Staying stretched longer than the reset time destroys the car; time spent back
                 // in range decays the timer at the same rate.
-                if (wheelBrokemTimer > props.WheelBrokenResetTime)
+                if (wheelBrokenTimer > props.WheelBrokenResetTime)
                 {
                     AddDeadExplosion();
                 }
             }
             else
             {
-                if (wheelBrokemTimer > 0.0f)
+                if (wheelBrokenTimer > 0.0f)
                 {
-                    wheelBrokemTimer -= elapsed;
+                    wheelBrokenTimer -= elapsed;
                 }
             }
         }
@@ -703,7 +703,7 @@ namespace Cars
                 bulletTimer -= elapsed;
             }
 
-            bool bBreaking = false;
+            bool bBraking = false;
             bool bAccelerating = false;
 
             if (XInputHelper.GamePads[G.ControllerIdx].IsConnected() == true)
@@ -747,7 +747,7 @@ namespace Cars
                 }
                 else if (tx < -0.5f)
                 {
-                    bBreaking = true;
+                    bBraking = true;
                 }
 
                 switch (props.DriveControlType)
@@ -772,9 +772,9 @@ namespace Cars
                             float ry = -XInputHelper.GamePads[G.ControllerIdx].ThumbStickRightY;
                             // Sum of absolute axes, not a true length, decides whether the right
                             // stick is pushed far enough to fire.
-                            float avaluey = Math.Abs(rx)+Math.Abs(ry);
+                            float rightStickAmount = Math.Abs(rx)+Math.Abs(ry);
 
-                            if (avaluey > 0.5f && bulletTimer <= 0.0f)
+                            if (rightStickAmount > 0.5f && bulletTimer <= 0.0f)
                             {
                                 Projectile p = new Projectile();
                                 p.SetupAnimatable(Images.BulletAnims[0]);
@@ -823,7 +823,7 @@ namespace Cars
             // Braking caps throttle by current speed, mapping -30..100 onto
             // MinThrottle..MaxThrottle; e.g. vel 35 gives the midpoint. Throttle only ever moves
             // toward that value, so a hard reverse while moving fast is softened.
-            if (bBreaking && vel < maxvel)
+            if (bBraking && vel < maxvel)
             {
                 if (vel < minvel)
                 {

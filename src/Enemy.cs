@@ -57,11 +57,11 @@ namespace Cars
             using (StreamReader setupReader = new StreamReader(setupFile))
             {
                 string line = setupReader.ReadLine();
-                line = setupReader.ReadLine(); //Enemy Size
+                line = setupReader.ReadLine(); //Enemy density
                 // The numbers are parsed with the invariant culture, so a decimal point is
                 // expected whatever the machine's locale.
-                float EnemySize = (float)Convert.ToDouble(line, CultureInfo.InvariantCulture);
-                physicsBody = BodyFactory.CreateCompoundPolygon(G.MainScreen.World, Info.COLLISION, EnemySize, this);
+                float density = (float)Convert.ToDouble(line, CultureInfo.InvariantCulture);
+                physicsBody = BodyFactory.CreateCompoundPolygon(G.MainScreen.World, Info.COLLISION, density, this);
                 physicsBody.BodyType = BodyType.Dynamic;
                 physicsBody.Position = pos;
                 line = setupReader.ReadLine(); //Friction
@@ -158,9 +158,9 @@ namespace Cars
             // because the body position is the sprite's top-left corner. For example, with a 64x64
             // texture and a scale of 0.01 the offset is (0.32, 0.32) before rotation.
             Vector2 GFXOffset = new Vector2(texture.Width * 0.5f * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, texture.Height * 0.5f * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS);
-            Matrix SingleLevelRotate;
-            Matrix.CreateRotationZ(physicsBody.Rotation, out SingleLevelRotate);
-            GFXOffset = Vector2.Transform(GFXOffset, SingleLevelRotate);
+            Matrix rotationMatrix;
+            Matrix.CreateRotationZ(physicsBody.Rotation, out rotationMatrix);
+            GFXOffset = Vector2.Transform(GFXOffset, rotationMatrix);
             return physicsBody.Position + GFXOffset;
         }
         public override void Update(GameTime gameTime, bool bFinished)

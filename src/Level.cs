@@ -253,7 +253,7 @@ namespace Cars
             collisionList = new List<Vertices>[numScreens];
             screenNames = new string[numScreens];
 
-            int level_idx = 0;
+            int screenIdx = 0;
 
             using (StreamReader reader = new StreamReader(sp))
             {
@@ -271,8 +271,8 @@ namespace Cars
 
                     string imageName = dir + line;
 
-                    screenNames[level_idx] = line;
-                    levelScreens[level_idx] = G.TheGame.Content.Load<Texture2D>(imageName);
+                    screenNames[screenIdx] = line;
+                    levelScreens[screenIdx] = G.TheGame.Content.Load<Texture2D>(imageName);
 
                     line = reader.ReadLine();
                     while (line.StartsWith("//"))
@@ -280,7 +280,7 @@ namespace Cars
                         line = reader.ReadLine();
                     }
 
-                    level_idx++;
+                    screenIdx++;
                 }
 
                 // Skips the _END_ line and one header line before the layer count. The blocks

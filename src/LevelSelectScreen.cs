@@ -215,7 +215,7 @@ namespace Cars
                         {
                             if (G.SoundManager.LowVolumeTime < 0)
                             {
-                                G.SoundManager.RequestVoice(SoundManager.VOICE_MOVELEVELS);
+                                G.SoundManager.RequestVoice(SoundManager.VOICE_MORELEVELS);
                             }
                         }
 

@@ -59,13 +59,13 @@ namespace Cars
             // through the Rectangle property needs a full replacement.
             rectangle.Height = h;
         }
-        public void SetX(int h)
+        public void SetX(int x)
         {
-            rectangle.X = h;
+            rectangle.X = x;
         }
-        public void SetY(int h)
+        public void SetY(int y)
         {
-            rectangle.Y = h;
+            rectangle.Y = y;
         }
         public void SetWidth(int w)
         {

@@ -12,7 +12,7 @@ namespace Cars
         public const int SFX_SHIPEXP = 1;
         public const int NUM_VOICES = 15;
         public const int VOICE_BUY = 13;
-        public const int VOICE_MOVELEVELS = 14;
+        public const int VOICE_MORELEVELS = 14;
         public const int VOICE_QUEUE_LENGTH = 3;
         SoundEffect[] background = new SoundEffect[NUM_BAC];
         SoundEffect[] sfxs = new SoundEffect[NUM_SFX];
@@ -82,7 +82,7 @@ namespace Cars
             voices[11] = soundContent.Load<SoundEffect>("Voice/mothership");
             voices[12] = soundContent.Load<SoundEffect>("Voice/challenge");
             voices[VOICE_BUY] = soundContent.Load<SoundEffect>("Voice/buy");
-            voices[VOICE_MOVELEVELS] = soundContent.Load<SoundEffect>("Voice/morelevels");
+            voices[VOICE_MORELEVELS] = soundContent.Load<SoundEffect>("Voice/morelevels");
             sfxs[SFX_HITEXP] = soundContent.Load<SoundEffect>("Voice/HitExp");
             sfxs[SFX_SHIPEXP] = soundContent.Load<SoundEffect>("Voice/ShipExp");
             

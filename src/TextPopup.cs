@@ -170,11 +170,11 @@ namespace Cars
                         // Expand it out, go through the line by line and create image buttons so no line breaks
                         foreach (string word in words)
                         {
-                            Vector2 tstt = font.MeasureString(lines[currentLine] + word);
+                            Vector2 testSize = font.MeasureString(lines[currentLine] + word);
 
                             // A single word wider than the line still moves down one line, and
                             // leaves the current line empty.
-                            if (tstt.Length() > (maxWidth - gapAtEnd))
+                            if (testSize.Length() > (maxWidth - gapAtEnd))
                             {
                                 // Jump down if necessary
 
