@@ -57,9 +57,9 @@ public partial class AllCars : ContentPage
     {
         // All filter fields may be null, meaning that criterion is not applied; query is null when
         // the search box is empty.
-        List<Car> _cars = await _apiService.GetCarsAsync(_status, _transmission, _fuel, _year1, _year2, query);
+        List<Car> cars = await _apiService.GetCarsAsync(_status, _transmission, _fuel, _year1, _year2, query);
         if (!token.IsCancellationRequested)
-            CarsCollection.ItemsSource = _cars;
+            CarsCollection.ItemsSource = cars;
     }
     private async void OnPressed(object sender, EventArgs e)
     {

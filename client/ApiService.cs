@@ -265,10 +265,10 @@ public class ApiService
     {
         // PostAsJsonAsync uses web serializer defaults, so these go out camel-cased as saleId and
         // partId. A null saleId is sent as an explicit JSON null.
-        var newpart = new { SaleId = saleId, PartId = partId };
+        var request = new { SaleId = saleId, PartId = partId };
         try
         {
-            var response = await _client.PostAsJsonAsync("sales/addsale", newpart);
+            var response = await _client.PostAsJsonAsync("sales/addsale", request);
             return response.IsSuccessStatusCode;
         }
         catch (Exception ex)

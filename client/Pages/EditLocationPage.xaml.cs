@@ -93,7 +93,6 @@ public partial class EditLocationPage : ContentPage
         LocationsList = locations
                 .Select(x => x.location)
                 .Where(x => !string.IsNullOrWhiteSpace(x))
-                .Select(x => x!)
                 .Distinct()
                 .ToList();
 

@@ -135,7 +135,7 @@ namespace Cars.Pages
             {
                 isEditing = true;
 
-                EditBattonImage.Source = "savepic.jpg";
+                EditButtonImage.Source = "savepic.jpg";
 
                 VIN.IsReadOnly = false;
                 Generation.IsReadOnly = false;
@@ -159,7 +159,7 @@ namespace Cars.Pages
             {
                 isEditing=false;
 
-                EditBattonImage.Source = "editpic.jpg";
+                EditButtonImage.Source = "editpic.jpg";
 
                 VIN.IsReadOnly = true;
                 Generation.IsReadOnly = true;

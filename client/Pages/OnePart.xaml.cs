@@ -121,7 +121,7 @@ public partial class OnePart : ContentPage
         if (!isEditing)
         {
             isEditing = true;
-            EditBattonImage.Source = "savepic.jpg";
+            EditButtonImage.Source = "savepic.jpg";
             Category.IsEnabled = true;
             Condition.IsEnabled = true;
             Price.IsReadOnly = false;
@@ -143,7 +143,7 @@ public partial class OnePart : ContentPage
         {
             isEditing = false;
 
-            EditBattonImage.Source = "editpic.jpg";
+            EditButtonImage.Source = "editpic.jpg";
             Category.IsEnabled = false;
             Condition.IsEnabled = false;
             Price.IsReadOnly = true;
@@ -206,7 +206,7 @@ public partial class OnePart : ContentPage
                 status = Status.SelectedIndex != -1 ? Status.Items[Status.SelectedIndex] : null,
                 location = LocationPicker.SelectedIndex != -1 ? LocationPicker.Items[LocationPicker.SelectedIndex] : null,
                 rack = RackPicker.SelectedIndex != -1 ? RackPicker.Items[RackPicker.SelectedIndex] : null,
-                shelf = ShelfPicker.SelectedIndex != -1 ? Convert.ToInt32(ShelfPicker.Items[ShelfPicker.SelectedIndex]) : (int?)null,
+                shelf = ShelfPicker.SelectedIndex != -1 ? Convert.ToInt32(ShelfPicker.Items[ShelfPicker.SelectedIndex]) : null,
                 sale_id = 0
             };
 
@@ -228,10 +228,8 @@ public partial class OnePart : ContentPage
 
     private async Task LoadLocation()
     {
-        var locations = await _apiService.GetLocationsAsync();
-        Locs = locations;
-        var Locations = Locs.Select(l => l.location).Distinct().ToList();
-        LocationPicker.ItemsSource = Locations;
+        Locs = await _apiService.GetLocationsAsync();
+        LocationPicker.ItemsSource = Locs.Select(l => l.location).Distinct().ToList();
     }
 
     private void LocationPicker_SelectedIndexChanged(object sender, EventArgs e)
@@ -251,15 +249,15 @@ public partial class OnePart : ContentPage
 
         // Locations holds one row per rack, so racks are collected from every row that matches the
         // chosen location.
-        var rack = Locs.Where(l => l.location == selectedLocation).Select(l => l.racks).Distinct().ToList();
+        var racks = Locs.Where(l => l.location == selectedLocation).Select(l => l.racks).Distinct().ToList();
 
-        RackPicker.ItemsSource = rack;
+        RackPicker.ItemsSource = racks;
         // A new location invalidates the previous rack and shelf, so both are reset.
         RackPicker.SelectedIndex = -1;
         ShelfPicker.ItemsSource = null;
     }
 
-    private void RackPiker_SelectedIndexChanged(object sender, EventArgs e)
+    private void RackPicker_SelectedIndexChanged(object sender, EventArgs e)
     {
         if (_isInitializing)
             return;

@@ -15,8 +15,8 @@ public partial class OneSale : ContentPage
     {
         InitializeComponent();
         _saleid = id;
-        // Hiding the Shell back button leaves no built-in way back, so leaving this page must be
-        // handled elsewhere.
+        // Hiding the Shell back button leaves no built-in way back; the page's own Back button
+        // leaves it.
         Shell.SetBackButtonBehavior(this, new BackButtonBehavior { IsVisible = false });
     }
 
