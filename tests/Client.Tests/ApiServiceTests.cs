@@ -3,7 +3,7 @@ using Cars.Models;
 
 namespace Client.Tests;
 
-public class ApiRules
+public class ApiServiceTests
 {
     static ApiService Api(string url)
     {

@@ -2,7 +2,7 @@ using Cars.Models;
 
 namespace Client.Tests;
 
-public class Jobs : PageTest
+public class PageFlowTests : PageTest
 {
     [Fact]
     public void Main_menu_cards_open_the_four_pages_and_back_returns()

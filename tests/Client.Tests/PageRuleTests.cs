@@ -2,7 +2,7 @@ using ClientHost;
 
 namespace Client.Tests;
 
-public class Rules : PageTest
+public class PageRuleTests : PageTest
 {
     [Fact]
     public async Task A_new_location_clears_rack_and_shelf_and_a_rack_offers_its_shelves()
