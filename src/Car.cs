@@ -491,18 +491,18 @@ namespace Cars
                     str = sr.ReadLine();
                     wheels[i].Friction = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
 
-                    Vector2 spring1;
+                    Vector2 springAxis;
 
                     str = sr.ReadLine();
                     str = sr.ReadLine();
-                    spring1.X = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
+                    springAxis.X = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
                     str = sr.ReadLine();
-                    spring1.Y = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
+                    springAxis.Y = (float)Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
 
-                    // The joint anchor is the wheel's world position and spring1 is the suspension
-                    // axis, scaled to physics units; the wheel must be positioned before this
-                    // line.
-                    springs[i] = new LineJoint(chasis, wheels[i], wheels[i].Position, spring1 * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS);
+                    // The joint anchor is the wheel's world position and springAxis is the
+                    // suspension axis, scaled to physics units; the wheel must be positioned
+                    // before this line.
+                    springs[i] = new LineJoint(chasis, wheels[i], wheels[i].Position, springAxis * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS);
 
 
                     springs[i].MotorSpeed = 0.0f;
