@@ -287,7 +287,7 @@ namespace Cars
         /// </summary>
         public static int GetScore()
         {
-            return BestTimes.GetLevelsCompleted() * 1000000 - (int)(BestTimes.GetTotalTime() * 100);
+            return BestTimes.GetLevelsCompleted() * 1000000 - (int)Math.Round(BestTimes.GetTotalTime() * 100);
         }
 
         public static string ScoreToString(int score)

@@ -141,7 +141,9 @@ public class MenuTests
     {
         fx.Do(() =>
         {
-            G.TheGame.SetLevelResult(0, 30f, 2);
+            G.BestTimes = new BestTimeInfo();
+            G.Scores = new TopScoreTable(1, G.MAX_SCORES_PER_LIST);
+            G.TheGame.SetLevelResult(0, 16.8667f, 2);
             AtMenu();
             fx.Press(Keys.Down);
             fx.Press(Keys.Space);
@@ -151,6 +153,7 @@ public class MenuTests
             TextPopup text = GameFixture.Field<TextPopup>(G.HiscoresScreen, "text");
             string tag = Gamer.SignedInGamers[PlayerIndex.One].Gamertag;
             Assert.Equal("1: " + tag, text.Lines[0].Trim());
+            Assert.Equal("1 levels  0:16.87", GameFixture.Field<TextPopup>(G.HiscoresScreen, "scoreText").Lines[0].Trim());
             fx.Press(Keys.Space);
             Assert.Equal("", text.Lines[0].Trim());
             fx.Press(Keys.Space);
